@@ -1,0 +1,12 @@
+namespace DorvoTix.Models
+{
+    /// <summary>
+    /// Internal with an empty constructor; it holds no state.
+    /// </summary>
+    class Test
+    {
+        public Test()
+        {
+        }
+    }
+}

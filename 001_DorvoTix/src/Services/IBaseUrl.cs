@@ -1,0 +1,12 @@
+namespace DorvoTix.Services
+{
+    public interface IBaseUrl
+    {
+        /// <summary>
+        /// Each platform returns its own base location and folder paths.
+        /// </summary>
+        string Get();
+        string GetDownloadFolderPath();
+        string GetDocumentFolderPath();
+    }
+}
