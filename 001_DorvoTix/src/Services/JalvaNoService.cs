@@ -16,39 +16,45 @@ namespace DorvoTix.Services
         private HttpClient hmHttpClient;
 
         /// <summary>
+        /// The server's address, from the setting JALVANO_API_HOST (an environment variable); it builds
+        /// every URL below and the cookie's address.
+        /// </summary>
+        private static string API_HOST = Environment.GetEnvironmentVariable("JALVANO_API_HOST") ?? "https://www.judgments.example";
+
+        /// <summary>
         /// Defines the SEARCH_API_URL
         /// </summary>
-        private static string SEARCH_API_URL = "https://www.judgments.example/API/searchHandler.aspx?v=";
+        private static string SEARCH_API_URL = API_HOST + "/API/searchHandler.aspx?v=";
 
         /// <summary>
         /// Defines the HITLIST_API_URL
         /// </summary>
-        private static string HITLIST_API_URL = "https://www.judgments.example/API/resultsHandler.aspx?v=";
+        private static string HITLIST_API_URL = API_HOST + "/API/resultsHandler.aspx?v=";
 
         /// <summary>
         /// Defines the JUDGMENT_API_URL
         /// </summary>
-        private static string JUDGMENT_API_URL = "https://www.judgments.example/JudgementMD.aspx?v=";
+        private static string JUDGMENT_API_URL = API_HOST + "/JudgementMD.aspx?v=";
 
         /// <summary>
         /// Defines the PDF_API_URL
         /// </summary>
-        private static string PDF_API_URL = "https://www.judgments.example/ViewdocMD.aspx?v=";
+        private static string PDF_API_URL = API_HOST + "/ViewdocMD.aspx?v=";
 
         /// <summary>
         /// Defines the SECURITY_API_URL
         /// </summary>
-        private static string SECURITY_API_URL = "https://www.judgments.example/API/securityHandler.aspx?v=";
+        private static string SECURITY_API_URL = API_HOST + "/API/securityHandler.aspx?v=";
 
         /// <summary>
         /// Defines the PAYMENT_API_URL
         /// </summary>
-        private static string PAYMENT_API_URL = "https://www.judgments.example/API/transactionHandler.aspx?v=";
+        private static string PAYMENT_API_URL = API_HOST + "/API/transactionHandler.aspx?v=";
 
         /// <summary>
         /// Defines the HEADLINES_API_URL
         /// </summary>
-        private static string HEADLINES_API_URL = "https://www.judgments.example/API/headlinesHandler.aspx?v=";
+        private static string HEADLINES_API_URL = API_HOST + "/API/headlinesHandler.aspx?v=";
 
         /// <summary>
         /// Initializes a new instance of the <see cref="JalvaNoService"/> class.
@@ -57,7 +63,7 @@ namespace DorvoTix.Services
         {
             // One client, cookie container and 180-second timeout are shared by every request this
             // instance makes, so the ASPXAUTHLFL cookie set here goes with each call to this host.
-            System.Uri uri = new System.Uri("https://www.judgments.example");
+            System.Uri uri = new System.Uri(API_HOST);
             CookieContainer cookieContainer = new CookieContainer();
             cookieContainer.Add(uri, new System.Net.Cookie("ASPXAUTHLFL", ""));
 
