@@ -1,7 +1,5 @@
-using DorvoTix.Helpers;
 using DorvoTix.Models;
 using DorvoTix.Services;
-using DorvoTix.Views.MDViews;
 using System;
 using System.Collections.ObjectModel;
 using System.Net.NetworkInformation;
@@ -9,7 +7,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
 namespace DorvoTix

@@ -1,7 +1,6 @@
 #region USING_DIRECTIVES
 using System;
 using Xamarin.Forms;
-using DorvoTix.Common;
 using DorvoTix.Models;
 using Essentials = Xamarin.Essentials;
 #endregion

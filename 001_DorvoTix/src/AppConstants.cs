@@ -10,6 +10,11 @@ namespace DorvoTix
         public static int AppVersion = 233;
 
         /// <summary>
+        /// Set when the home page opens.
+        /// </summary>
+        public static bool IsFirstTimeExploring = false;
+
+        /// <summary>
         /// Every property below switches on this one field each time it is read, so it decides the
         /// whole edition, from store id to colours to search filter. It has to match one of the
         /// PushName constants exactly, including case and inner spaces, or each switch falls to its
