@@ -7,7 +7,6 @@ using HtmlAgilityPack;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using DorvoTix.Services;
-using DorvoTix.Utilities;
 using DorvoTix.Models;
 using System.Threading.Tasks;
 
