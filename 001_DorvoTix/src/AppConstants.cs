@@ -2276,6 +2276,12 @@ namespace DorvoTix
         public static string LABEL_ORDERNOW = "Order Now";
         public static string LABEL_BUYNOW = "Buy Now";
 
+        /// <summary>
+        /// The record and field markers of the server's list replies.
+        /// </summary>
+        public static string EndOfRecord = "-END_OF_RECORD-\r\n";
+        public static string EndOfField = "-END_FIELD-";
+
 
         public static string COOKIE_NAME = ".DorvoTix";
         /// <summary>
