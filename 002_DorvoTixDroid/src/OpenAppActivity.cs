@@ -7,6 +7,8 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using static Android.Provider.Settings;
 
+[assembly: Dependency(typeof(DorvoTix.Droid.OpenAppActivity))]
+
 namespace DorvoTix.Droid
 {
     [Android.App.ActivityAttribute(Exported = false)]

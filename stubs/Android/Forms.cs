@@ -16,8 +16,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms.Internals;
 
-namespace Xamarin.Forms.Platform.Android
+namespace Xamarin.Forms
 {
+    using Xamarin.Forms.Platform.Android;
+
     public static class Forms
     {
         public static bool IsInitialized { get; private set; }
@@ -37,6 +39,10 @@ namespace Xamarin.Forms.Platform.Android
             IsInitialized = true;
         }
     }
+}
+
+namespace Xamarin.Forms.Platform.Android
+{
 
     public class FormsAppCompatActivity : global::Android.App.Activity
     {
