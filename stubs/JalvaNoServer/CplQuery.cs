@@ -13,8 +13,8 @@ internal sealed class CplQuery
     /// <summary>The codes ConvertSpecialCharToLFCode writes for characters that would break a query.</summary>
     static readonly Dictionary<string, string> s_Codes = new(StringComparer.OrdinalIgnoreCase)
     {
-        ["apos"] = "'", ["quot"] = "\"", ["amp"] = "&", ["lt"] = "<", ["gt"] = ">",
-        ["hash"] = "#", ["plus"] = "+", ["percent"] = "%", ["comma"] = ",", ["colon"] = ":"
+        ["apos"] = "'", ["quot"] = "\"", ["amp"] = "&", ["hash"] = "#", ["percent"] = "%",
+        ["plus"] = "+", ["quest"] = "?", ["slash"] = "/", ["bslash"] = "\\"
     };
     static readonly Regex s_YearRange = new(@"^\s*(\d+)\s*<=\s*Year\s*<=\s*(\d+)\s*$", RegexOptions.IgnoreCase);
 

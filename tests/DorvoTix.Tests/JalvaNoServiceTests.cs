@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Text;
@@ -7,8 +8,15 @@ using Xunit;
 
 namespace DorvoTix.Tests
 {
-    public class JalvaNoServiceTests
+    /// <summary>
+    /// The server stand-in steps aside while these tests listen on its address themselves.
+    /// </summary>
+    public class JalvaNoServiceTests : IDisposable
     {
+        public JalvaNoServiceTests() => TheApp.StopServer();
+
+        public void Dispose() => TheApp.StartServer();
+
         /// <summary>
         /// Answers each request with its own path and query, as text.
         /// </summary>

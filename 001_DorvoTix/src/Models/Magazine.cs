@@ -14,14 +14,12 @@ namespace DorvoTix.Models
         /// </summary>
         public string GetMagazineInitData()
         {
-            return "1-END_FIELD-AIR-END_OF_RECORD-\r\n" +
-                   "2-END_FIELD-SCC-END_OF_RECORD-\r\n" +
-                   "3-END_FIELD-SCR-END_OF_RECORD-\r\n" +
-                   "4-END_FIELD-CrLJ-END_OF_RECORD-\r\n" +
-                   "5-END_FIELD-CWN-END_OF_RECORD-\r\n" +
-                   "6-END_FIELD-CHN-END_OF_RECORD-\r\n" +
-                   "7-END_FIELD-ITR-END_OF_RECORD-\r\n" +
-                   "8-END_FIELD-GSTL-END_OF_RECORD-\r\n";
+            return "1-END_FIELD-CLT-END_OF_RECORD-\r\n" +
+                   "2-END_FIELD-CrLR-END_OF_RECORD-\r\n" +
+                   "3-END_FIELD-RCR-END_OF_RECORD-\r\n" +
+                   "4-END_FIELD-SLR-END_OF_RECORD-\r\n" +
+                   "5-END_FIELD-SCJ-END_OF_RECORD-\r\n" +
+                   "6-END_FIELD-JLR-END_OF_RECORD-\r\n";
         }
     }
 }
