@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Android;
 using DorvoTix.Droid;
+using DorvoTix.Services;
 using JalvaNoServer;
 using Microsoft.AspNetCore.Builder;
 using Xamarin.Essentials;
@@ -115,6 +116,22 @@ namespace DorvoTix.Tests
             }
             return Phone.Get(() => ((Element)page).FindByName<T>(name));
         }
+
+        /// <summary>
+        /// Signs the demo user in as LoginPage does (login checked, token created and stored), for
+        /// jobs that start logged in.
+        /// </summary>
+        public static void LogIn(string user = "demo@dorvotix.example", string password = "demo1234")
+        {
+            var service = new MDSystemService(new JalvaNoService());
+            Phone.Run(async () =>
+            {
+                Assert.Equal("TRUE", await service.ApiVerifyLogin(user, password, "test"));
+                service.PersistAuthenticationToken(await service.ApiCreateToken(user));
+            });
+        }
+
+        public static void LogOut() => Phone.Run(() => new MDSystemService().LogOutUser());
 
         public static string[] Alerts => Phone.RecordsOf("alert").Select(r => r.Text).ToArray();
 
