@@ -2,8 +2,9 @@
 // FormsAppCompatActivity.LoadApplication. Forms.Init gives Xamarin.Forms a headless platform on the
 // phone stand-in: runtime platform "Android", the phone's main thread for BeginInvokeOnMainThread,
 // its timers for Device.StartTimer, named font sizes, the loaded assemblies (so [assembly: Dependency]
-// registers), system resources, and the store of Application.Properties (kept while the process
-// lives). LoadApplication shows the app's main page on the phone's screen (Screen.cs).
+// registers), system resources, the app's private files (the image cache) and the store of
+// Application.Properties (kept while the process lives). LoadApplication shows the app's main page
+// on the phone's screen (Screen.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -97,8 +98,7 @@ namespace Xamarin.Forms.Platform.Android
 
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri, cancellationToken);
 
-        public IIsolatedStorageFile GetUserStoreForApplication()
-            => throw new NotSupportedException("The phone stand-in has no isolated storage.");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new PhoneAppStorage();
 
         public void OpenUriAction(Uri uri)
             => global::Android.App.Application.Context.StartActivity(new global::Android.Content.Intent(global::Android.Content.Intent.ActionView)
@@ -122,6 +122,27 @@ namespace Xamarin.Forms.Platform.Android
             timer?.Dispose();
             timer = null;
         }
+    }
+
+    /// <summary>The app's private files (image cache), in the phone's data folder.</summary>
+    sealed class PhoneAppStorage : IIsolatedStorageFile
+    {
+        static readonly string root = global::Android.OS.Environment.DataDirectory.AbsolutePath;
+
+        static string Full(string path) => Path.Combine(root, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+            => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     sealed class PhoneResources : ISystemResourcesProvider
