@@ -413,8 +413,8 @@ namespace DorvoTix
         //  ---------------------------------------------
         private async void FetchSubscriptionValidityDays()
         {
-            // -7001 is the fallback when the call returns "ERROR" or the result does not parse as
-            // an int; it falls outside every range in DoReminderAction, so no reminder appears.
+            // -7001 is the fallback when the reply is not a number ("ERROR", "ERRORNET" or text);
+            // it falls outside every range in DoReminderAction, so no reminder appears.
             int daysLeft = -7001;
 
             // The validity check runs only for a logged-in user; otherwise nothing is persisted
@@ -424,9 +424,9 @@ namespace DorvoTix
                 SetUIBusy(true);
                 var result = await m_HMSysService.ApiFetchUserPackValidityDays2();
                 SetUIBusy(false);
-                if (result != "ERROR")
+                if (int.TryParse(result, out int parsedDays))
                 {
-                    int.TryParse(result, out daysLeft);
+                    daysLeft = parsedDays;
                 }
 
                 DoReminderAction(daysLeft);
@@ -1599,6 +1599,9 @@ namespace DorvoTix
                     {
 
 
+                        // Fields: 0 "headlineId:lfDocId", 1 headnote HTML, 3 colour, 4-7 share,
+                        // favourite, full text and show flags, 8 publish date, 9 link URL ("NA" for a
+                        // judgment), 11 decided-on text, 12 its visibility.
                         string[] fieldList = arrayResultList[i].Split(stringField, StringSplitOptions.RemoveEmptyEntries);
 
                         if (fieldList.Length >= 9)
@@ -1622,9 +1625,10 @@ namespace DorvoTix
                             bool showInList = Convert.ToBoolean(fieldList[7].Trim());
                             string publishDate = fieldList[8].Trim();
 
-                            // Id and publish date are joined with the same field marker the server
-                            // uses, so LFDocInfo can be split back into its two parts.
-                            string lfInfo = lfDocId.ToString()+"-END_FIELD-"+publishDate;
+                            // Id and link URL (field 9; "NA" for a judgment) are joined with the same
+                            // field marker the server uses, so the full-text tap can split LFDocInfo
+                            // back into the id and the URL it opens, as for a pushed headline.
+                            string lfInfo = lfDocId.ToString()+"-END_FIELD-"+fieldList[9].Trim();
 
 
 
