@@ -2,8 +2,9 @@
 // FormsAppCompatActivity.LoadApplication. Forms.Init gives Xamarin.Forms a headless platform on the
 // phone stand-in: runtime platform "Android", the phone's main thread for BeginInvokeOnMainThread,
 // its timers for Device.StartTimer, named font sizes, the loaded assemblies (so [assembly: Dependency]
-// registers), system resources, and the store of Application.Properties (kept while the process
-// lives). LoadApplication shows the app's main page on the phone's screen (Screen.cs).
+// registers), system resources, the store of Application.Properties (kept while the process
+// lives) and the app's own storage (a temporary folder). LoadApplication shows the app's main page
+// on the phone's screen (Screen.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -97,8 +98,7 @@ namespace Xamarin.Forms.Platform.Android
 
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri, cancellationToken);
 
-        public IIsolatedStorageFile GetUserStoreForApplication()
-            => throw new NotSupportedException("The phone stand-in has no isolated storage.");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new PhoneFiles();
 
         public void OpenUriAction(Uri uri)
             => global::Android.App.Application.Context.StartActivity(new global::Android.Content.Intent(global::Android.Content.Intent.ActionView)
@@ -108,6 +108,27 @@ namespace Xamarin.Forms.Platform.Android
 
         // Views have no native size off screen.
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(Size.Zero);
+    }
+
+    /// <summary>The app's own storage (the image cache of UriImageSource): a folder of the phone, kept while the process lives.</summary>
+    sealed class PhoneFiles : IIsolatedStorageFile
+    {
+        static readonly string root = Path.Combine(Path.GetTempPath(), "phone-storage-" + Environment.ProcessId);
+
+        static string At(string path) => Path.Combine(root, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(At(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(At(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(At(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(At(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.None);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+            => Task.FromResult<Stream>(new FileStream(At(path), mode, access, share));
     }
 
     /// <summary>Animation frames, about 60 a second, on the main thread.</summary>

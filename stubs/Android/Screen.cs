@@ -88,6 +88,16 @@ namespace Xamarin.Forms.Platform.Android
                 nav.Pushed += NavigationChanged;
                 nav.Popped += NavigationChanged;
                 nav.PoppedToRoot += NavigationChanged;
+                // As the phone's navigation renderer does, an animated pop takes the page off the
+                // stack on a later turn of the main thread, once its transition has run.
+                ((INavigationPageController)nav).PopRequested += (sender, e) =>
+                {
+                    if (!e.Animated)
+                        return;
+                    var transition = new TaskCompletionSource<bool>();
+                    Phone.Post(() => transition.SetResult(true));
+                    e.Task = transition.Task;
+                };
                 return;
             }
             foreach (var view in Descendants(page).OfType<WebView>())
