@@ -531,6 +531,7 @@ namespace DorvoTix
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK"); return false;
             }
 
+            m_PackDetails.Clear();
             String[] l_Items = l_HitContent.Split(seps, StringSplitOptions.RemoveEmptyEntries);
 
             foreach (String l_Item in l_Items)

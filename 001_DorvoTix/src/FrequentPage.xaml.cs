@@ -419,8 +419,8 @@ namespace DorvoTix
         }
 
         /// <summary>
-        /// Returns false after showing an alert on a network or server error. Each call appends to
-        /// m_PackDetails without clearing it, so repeated taps add duplicate packages.
+        /// Returns false after showing an alert on a network or server error. Each successful call
+        /// refills m_PackDetails, so repeated taps show each package once.
         /// </summary>
         private async Task<bool> FetchPackageDetails()
         {
@@ -453,6 +453,7 @@ namespace DorvoTix
                 return false;
             }
 
+            m_PackDetails.Clear();
             String[] result_records = locationPackageDetails.Split(seps_record, StringSplitOptions.RemoveEmptyEntries);
             for (int r_idx = 0; r_idx < result_records.Length; r_idx++)
             {

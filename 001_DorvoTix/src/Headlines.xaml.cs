@@ -806,6 +806,7 @@ namespace DorvoTix
                 // Rows end with "-END_OF_RECORD-\r\n" including the CR/LF, so a response using
                 // bare "\n" line endings is not split and arrives as a single row.
                 // RemoveEmptyEntries drops the empty piece after the final terminator.
+                m_PackDetails.Clear();
                 lArrRows = lStrRslt.Split(lArrRowSep, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var lStrRow in lArrRows)
                 {
@@ -830,8 +831,6 @@ namespace DorvoTix
                         {
                             double.TryParse(lArrRow[2], out lDblPackSize);
                         }
-                        // Packs are appended to m_PackDetails without clearing it, so each
-                        // successful call adds the whole list again.
                         m_PackDetails.Add(new Pack(lLngPackId, lStrPackName, lDblPackSize));
                     }
                     else

@@ -142,8 +142,8 @@ namespace DorvoTix
         /// <summary>
         /// Parses package records split by "-END_OF_RECORD-\r\n" with fields split by
         /// "-END_FIELD-": sequence, name and an optional price. An unparsable sequence or price
-        /// becomes 0. A record with fewer than two fields becomes Pack(0, "Unknown"). Results are
-        /// added to m_PackDetails without clearing it first.
+        /// becomes 0. A record with fewer than two fields becomes Pack(0, "Unknown"). Results
+        /// replace what m_PackDetails held.
         /// </summary>
         private async Task<bool> FetchPackageDetails()
         {
@@ -173,6 +173,7 @@ namespace DorvoTix
             }
             else
             {
+                m_PackDetails.Clear();
                 foreach (var rec in rsp.Split(sep, StringSplitOptions.RemoveEmptyEntries))
                 {
                     var field = rec.Split(sep2, StringSplitOptions.RemoveEmptyEntries);

@@ -647,6 +647,7 @@ namespace DorvoTix
                 return false;
             }
 
+            m_PackDetails.Clear();
             string[] records = result.Split(sep, StringSplitOptions.RemoveEmptyEntries);
 
             foreach (string record in records)

@@ -484,10 +484,10 @@ namespace DorvoTix
         }
 
         /// <summary>
-        /// Downloads the package list and appends each record to m_PackDetails. The body is split
+        /// Downloads the package list and refills m_PackDetails with its records. The body is split
         /// into records on "-END_OF_RECORD-\r\n" and each record into fields on "-END_FIELD-";
-        /// empty pieces are dropped at both levels. The list is never cleared here, so each call
-        /// adds to whatever earlier calls left in it. Returns false only for the two error replies.
+        /// empty pieces are dropped at both levels. The list is cleared once a reply arrives, so
+        /// each visit shows each package once. Returns false only for the two error replies.
         /// </summary>
         private async Task<bool> FetchPackageDetails()
         {
@@ -526,6 +526,7 @@ namespace DorvoTix
             // Records only split cleanly when they end in "\r\n" right after the marker; with bare
             // "\n" endings the whole body becomes a single record. An empty body gives no records,
             // so nothing is added and true is still returned.
+            m_PackDetails.Clear();
             string[] value = strJsonData.Split(separator, StringSplitOptions.RemoveEmptyEntries);
             foreach (string tt in value)
             {

@@ -680,7 +680,7 @@ namespace DorvoTix
         }
 
         /// <summary>
-        /// Appends to m_PackDetails without clearing it, so each call adds the packages again. A
+        /// Refills m_PackDetails, so each call lists the packages once. A
         /// record without exactly two fields becomes the entry (0, "Unknown").
         /// </summary>
         private async Task<bool> FetchPackageDetails()
@@ -741,6 +741,7 @@ namespace DorvoTix
 
             {
 
+                m_PackDetails.Clear();
                 string[] records = hitResult.Split(stringSeparators, StringSplitOptions.RemoveEmptyEntries);
 
                 for (int pr = 0; pr < records.Length; pr++)

@@ -342,8 +342,8 @@ namespace DorvoTix
         /// Same record format as FetchPackageDetailsOld, plus an optional third price field. For
         /// example, "5-END_FIELD-Gold-END_FIELD-99.5" gives Pack(5, "Gold", 99.5), and a missing or
         /// unparsable price becomes 0. A record with fewer than two fields still adds Pack(0,
-        /// "Unknown"), so the count of rows is kept. Results are appended to m_PackDetails without
-        /// clearing it first, so a repeated call adds the packs again.
+        /// "Unknown"), so the count of rows is kept. Results replace what m_PackDetails held,
+        /// so a repeated call lists the packs once.
         /// </summary>
         private async Task<bool> FetchPackageDetails()
         {
@@ -370,6 +370,7 @@ namespace DorvoTix
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                 return false;
             }
+            m_PackDetails.Clear();
             var rows = records.Split(sep, StringSplitOptions.RemoveEmptyEntries);
             foreach (var r in rows)
             {

@@ -387,6 +387,7 @@ namespace DorvoTix
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                 return false;
             }
+            m_PackDetails.Clear();
             string[] fileContent = hit.Split(sep, StringSplitOptions.RemoveEmptyEntries);
             foreach (string fileLine in fileContent)
             {

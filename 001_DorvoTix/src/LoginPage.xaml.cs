@@ -79,7 +79,7 @@ namespace DorvoTix
         }
 
         /// <summary>
-        /// packDetails is kept by reference, and FetchPackageDetails appends to the same list.
+        /// packDetails is kept by reference, and FetchPackageDetails refills the same list.
         /// </summary>
         public LoginPage(Object jalvaNo, ReturningLinkRoute returnLink, List<Pack> packDetails)
         {
@@ -182,8 +182,7 @@ namespace DorvoTix
         /// <summary>
         /// Parses records of the form id-END_FIELD-title[-END_FIELD-cost]. For example,
         /// "12-END_FIELD-Tax-END_FIELD-499.5-END_OF_RECORD-\r\n" yields Pack(12, "Tax", 499.5).
-        /// Packs are appended to m_PackDetails and the list is never cleared, so a second call adds
-        /// duplicates.
+        /// The list is refilled on each call, so a second call adds no duplicates.
         /// </summary>
         async Task<bool> FetchPackageDetails()
         {
@@ -212,6 +211,7 @@ namespace DorvoTix
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                 return false;
             }
+            m_PackDetails.Clear();
             objListv = strResult.Split(sep, StringSplitOptions.RemoveEmptyEntries);
             foreach (string a in objListv)
             {
@@ -264,17 +264,20 @@ namespace DorvoTix
             activityInd.IsRunning = false;
             if (status)
             {
-                m_LFDocId = m_HMSysService.GetVisitingDocId();
-                // The query names the document the user was visiting; the verb built from it gives
-                // the judgment URL.
-                string query = "(BS" + m_LFDocId.ToString() + "):Record";
-                string verb = m_HMSysService.MakeEncryptedVerb(
-                            query, 1,
-                            LfQueryType.Docid, 0, 0, "R",
-                            AppConstants.InternalDatabaseName, 0, "F", "HMKAPIMD");
-                // Every route overwrites any jUrl passed to the constructor with this rebuilt URL.
-                m_ReturnUrl = "";
-                m_ReturnUrl = m_HMLawService.GetJudgmentUrl(verb);
+                // A jUrl passed to the constructor is kept; without one, the URL is rebuilt from
+                // the document the user was visiting.
+                if (string.IsNullOrEmpty(m_ReturnUrl))
+                {
+                    m_LFDocId = m_HMSysService.GetVisitingDocId();
+                    // The query names the document the user was visiting; the verb built from it
+                    // gives the judgment URL.
+                    string query = "(BS" + m_LFDocId.ToString() + "):Record";
+                    string verb = m_HMSysService.MakeEncryptedVerb(
+                                query, 1,
+                                LfQueryType.Docid, 0, 0, "R",
+                                AppConstants.InternalDatabaseName, 0, "F", "HMKAPIMD");
+                    m_ReturnUrl = m_HMLawService.GetJudgmentUrl(verb);
+                }
                 if (m_ReturnLinkType == ReturningLinkRoute.URL)
                 {
                     // The license check reads the "AuthToken" app property; if that key is absent

@@ -482,6 +482,7 @@ namespace DorvoTix
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                 return false;
             }
+            m_PackDetails.Clear();
             string[] recordNew = apiResult.Split(new string[] { separatorRecord }, StringSplitOptions.RemoveEmptyEntries);
             foreach (string infoLinkNew in recordNew)
             {
@@ -759,14 +760,14 @@ namespace DorvoTix
         {
             lblErrorMobile.IsVisible = false;
             lblError.IsVisible = false;
-            m_EmailVerificationPending = true;
+            m_MobileVerificationPending = true;
         }
 
         private void txtMobile_TextChanged(object sender, TextChangedEventArgs e)
         {
             lblErrorMobile.IsVisible = false;
             lblError.IsVisible = false;
-            m_EmailVerificationPending = true;
+            m_MobileVerificationPending = true;
         }
     }
 }

@@ -435,9 +435,9 @@ namespace DorvoTix
                 return false;
             }
 
+            m_PackDetails.Clear();
             var lstPacks = listPacks.Split(sep, StringSplitOptions.RemoveEmptyEntries);
 
-            // m_PackDetails is never cleared, so each unlicensed open appends the packs again.
             foreach (var pack in lstPacks)
             {
                 var lstFields = pack.Split(sep2, StringSplitOptions.RemoveEmptyEntries);

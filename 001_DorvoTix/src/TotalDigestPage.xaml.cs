@@ -489,6 +489,7 @@ namespace DorvoTix
                 return false;
             }
 
+            m_PackDetails.Clear ( );
             var records = apiResponse.Split ( sepRec , StringSplitOptions.RemoveEmptyEntries );
 
             foreach ( var rec in records )
