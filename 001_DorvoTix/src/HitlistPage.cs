@@ -743,6 +743,7 @@ namespace DorvoTix
             toolbarAboutLR = AddSecondaryItem("About SynoMex", toolbarAboutLR_Clicked);
             toolbarAccount = AddSecondaryItem("My Account", toolbarAccount_Clicked);
             toolbarLogin = AddSecondaryItem("", toolbarLogin_Clicked);
+            AddSecondaryItem("List View", toolListView_Clicked);
 
             Padding = Device.RuntimePlatform == Device.iOS ? new Thickness(0, 20, 0, 0) : new Thickness(0);
 

@@ -433,6 +433,14 @@ namespace DorvoTix
             }
         }
 
+        /// <summary>
+        /// Shows the same hits as one scrolled list.
+        /// </summary>
+        private async void toolListView_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new HitlistVPage(m_CplQuery, m_HitContent, m_Matches, m_HMLawService));
+        }
+
         private void TapGestureRecognizerFullText_Tapped(object sender, EventArgs e)
         {
             DisplayFullText();

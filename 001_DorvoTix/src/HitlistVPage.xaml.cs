@@ -128,8 +128,7 @@ namespace DorvoTix
             lstHeadlines.Behaviors.Add(behavior);
 
 
-            // The first page arrives already fetched from the caller, so no request is made here.
-            // Later pages come through OnLoadMore.
+            // The first page is loaded here. Later pages come through OnLoadMore.
             LoadHeadlinesInfinite(hitContent);
             IsFetching = false;
         }
@@ -147,7 +146,9 @@ namespace DorvoTix
         }
         public async void LoadHeadlinesInfinite(string hitContent)
         {
-            m_HitContent = hitContent;
+            // The hits handed over hold one headnote a record, as HitlistPage shows them; the
+            // list's records (view "V") of the same first page are fetched in their place.
+            m_HitContent = await FetchHitlistPage(1);
             ObservableCollection<Models.Headnote> filledBuckets = await FillPageBucketsInfinite(m_HitContent);
             HeadlinesItems.AddRange(filledBuckets);
 

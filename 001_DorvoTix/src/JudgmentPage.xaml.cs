@@ -65,10 +65,8 @@ namespace DorvoTix
                 this.ToolbarItems.Remove(this.toolbarAccount);
                 this.ToolbarItems.Remove(this.toolbarLogin);
             }
-            // Removes by position after the iOS removals, so the item at index 1 depends on which
-            // items are still present. On other platforms it is the Recent Cases item; on iOS it
-            // is whatever now sits second.
-            this.ToolbarItems.RemoveAt(1);
+            // Without a document id there is nothing to print, so the print item goes.
+            this.ToolbarItems.Remove(this.toolbarPrint);
             if (Device.RuntimePlatform == "iOS" || Device.RuntimePlatform == "UWP")
             {
                 this.ToolbarItems.Remove(this.toolbarPdfFolder);

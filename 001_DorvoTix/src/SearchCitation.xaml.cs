@@ -98,13 +98,13 @@ namespace DorvoTix
             }
             else if (AppConstants.AppSoulPushCourtName == "IPR")
             {
-                lblHeader2.Text = "Citations Relating to Sales Tax, VAT & GST";
+                lblHeader2.Text = "Citations Relating to Intellectual Property Rights";
                 lblHeader3.Text = "Any Journal";
                 lblHeader3.IsVisible = true;
             }
             else if (AppConstants.AppSoulPushCourtName == "GST")
             {
-                lblHeader2.Text = "Citations Relating to Intellectual Property Rights";
+                lblHeader2.Text = "Citations Relating to Sales Tax, VAT & GST";
                 lblHeader3.Text = "Any Journal";
                 lblHeader3.IsVisible = true;
             }
