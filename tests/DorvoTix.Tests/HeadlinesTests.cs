@@ -165,7 +165,8 @@ namespace DorvoTix.Tests
                 Phone.Answer("Update Now");
                 Phone.Run(() => headlines.StartTimerVersion());
                 Phone.WaitIdle(TimeSpan.FromSeconds(1));
-                Assert.Single(TheApp.Alerts, a => a.StartsWith("Update: You are using an outdated version of Calcutta Legal Reports."));
+                // The launch's own check (30 s after start) may fall in this window and ask too.
+                Assert.Contains(TheApp.Alerts, a => a.StartsWith("Update: You are using an outdated version of Calcutta Legal Reports."));
                 Assert.Contains(Phone.RecordsOf("activity"), r => r.Text.Contains("com.lorvenex.calcuttalr"));
             }
             finally
