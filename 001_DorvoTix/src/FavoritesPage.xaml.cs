@@ -476,10 +476,9 @@ namespace DorvoTix
 
                         break;
                     }
-                }
 
-                // The "removed" toast is shown even when the delete did not succeed.
-                DependencyService.Get<IMessage>().ShortAlert("Favorite removed");
+                    DependencyService.Get<IMessage>().ShortAlert("Favorite removed");
+                }
             }
             catch (Exception) { }
         }

@@ -145,6 +145,9 @@ namespace DorvoTix
         {
             m_HitContent = await m_HMSysService.ApiFetchReprintsPage();
 
+            SetUIBusy(false);
+            IsFetching = false;
+
             if (m_HitContent.ToString().Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet", "OK");
@@ -165,9 +168,6 @@ namespace DorvoTix
 
             lstHeadlines.BindingContext = this;
             lstHeadlines.SetBinding(ItemsView<Cell>.ItemsSourceProperty, "HeadlinesItems");
-
-            SetUIBusy(false);
-            IsFetching = false;
         }
 
         public async void LoadHeadlines(int pageNo)
