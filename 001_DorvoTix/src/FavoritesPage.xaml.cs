@@ -538,9 +538,9 @@ namespace DorvoTix
                 String[] l_PackRecord = l_Item.Split(sepsField, StringSplitOptions.RemoveEmptyEntries);
 
 
-                // A pack record is an id and a name. Any other shape is listed as pack 0 named
-                // "Unknown".
-                if (l_PackRecord.Length == 2)
+                // A pack record starts with an id and a name. Any other shape is listed as pack 0
+                // named "Unknown".
+                if (l_PackRecord.Length >= 2)
                 {
                     long.TryParse(l_PackRecord[0], out l_PackId);
                     l_PackName = l_PackRecord[1];

@@ -458,7 +458,7 @@ namespace DorvoTix
             for (int r_idx = 0; r_idx < result_records.Length; r_idx++)
             {
                 rec_header = result_records[r_idx].Split(seps_header, StringSplitOptions.RemoveEmptyEntries);
-                if (rec_header.Length == 2) //Package found
+                if (rec_header.Length >= 2) //Package found
                 {
                     long.TryParse(rec_header[0], out package_id);
                     package_name = rec_header[1];
@@ -466,8 +466,8 @@ namespace DorvoTix
                 }
                 else
                 {
-                    // A record that does not have exactly two fields is kept as a placeholder
-                    // package with id 0.
+                    // A record with fewer than two fields is kept as a placeholder package with
+                    // id 0.
                     m_PackDetails.Add(new Pack(0, "Unknown"));
                 }
             }

@@ -681,7 +681,7 @@ namespace DorvoTix
 
         /// <summary>
         /// Refills m_PackDetails, so each call lists the packages once. A
-        /// record without exactly two fields becomes the entry (0, "Unknown").
+        /// record with fewer than two fields becomes the entry (0, "Unknown").
         /// </summary>
         private async Task<bool> FetchPackageDetails()
 
@@ -750,7 +750,7 @@ namespace DorvoTix
 
                     string[] fields = records[pr].Split(fieldSeparators, StringSplitOptions.RemoveEmptyEntries);
 
-                    if (fields.Length == 2)
+                    if (fields.Length >= 2)
 
                     {
 

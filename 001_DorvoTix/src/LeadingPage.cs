@@ -392,7 +392,7 @@ namespace DorvoTix
             foreach (string fileLine in fileContent)
             {
                 string[] arr = fileLine.Split(sep2, StringSplitOptions.RemoveEmptyEntries);
-                if (arr.Length == 2)
+                if (arr.Length >= 2)
                 {
                     Int64.TryParse(arr[0], out a0);
                     b0 = arr[1];

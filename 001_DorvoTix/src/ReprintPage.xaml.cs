@@ -442,7 +442,7 @@ namespace DorvoTix
             {
                 var lstFields = pack.Split(sep2, StringSplitOptions.RemoveEmptyEntries);
 
-                if (lstFields.Length == 2)
+                if (lstFields.Length >= 2)
                 {
                     // Unparsable pack ids become 0 while the description is kept.
                     Int64.TryParse(lstFields[0], out packId);

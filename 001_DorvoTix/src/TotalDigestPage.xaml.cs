@@ -495,9 +495,9 @@ namespace DorvoTix
             foreach ( var rec in records )
             {
                 pacContent = rec.Split ( sepCnt , StringSplitOptions.RemoveEmptyEntries );
-                // Package records must have exactly an id and a title. Any other shape is added as
+                // Package records must start with an id and a title. Any other shape is added as
                 // package 0 titled "Unknown".
-                if ( pacContent.Length == 2 )
+                if ( pacContent.Length >= 2 )
                 {
                     long.TryParse ( pacContent [ 0 ] , out pacId );
                     pacTitle = pacContent [ 1 ];
