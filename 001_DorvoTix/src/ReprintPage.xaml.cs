@@ -145,6 +145,9 @@ namespace DorvoTix
         {
             m_HitContent = await m_HMSysService.ApiFetchReprintsPage();
 
+            SetUIBusy(false);
+            IsFetching = false;
+
             if (m_HitContent.ToString().Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet", "OK");
@@ -165,9 +168,6 @@ namespace DorvoTix
 
             lstHeadlines.BindingContext = this;
             lstHeadlines.SetBinding(ItemsView<Cell>.ItemsSourceProperty, "HeadlinesItems");
-
-            SetUIBusy(false);
-            IsFetching = false;
         }
 
         public async void LoadHeadlines(int pageNo)
@@ -442,7 +442,7 @@ namespace DorvoTix
             {
                 var lstFields = pack.Split(sep2, StringSplitOptions.RemoveEmptyEntries);
 
-                if (lstFields.Length == 2)
+                if (lstFields.Length >= 2)
                 {
                     // Unparsable pack ids become 0 while the description is kept.
                     Int64.TryParse(lstFields[0], out packId);
