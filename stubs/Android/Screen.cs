@@ -88,6 +88,8 @@ namespace Xamarin.Forms.Platform.Android
                 nav.Pushed += NavigationChanged;
                 nav.Popped += NavigationChanged;
                 nav.PoppedToRoot += NavigationChanged;
+                // As on the phone, a pop ends after its page transition, not within the call that asked for it.
+                ((INavigationPageController)nav).PopRequested += (sender, e) => e.Task = Transition();
                 return;
             }
             foreach (var view in Descendants(page).OfType<WebView>())
@@ -97,6 +99,13 @@ namespace Xamarin.Forms.Platform.Android
                 if (e.Element is WebView view)
                     AttachWebView(view);
             };
+        }
+
+        static Task<bool> Transition()
+        {
+            var done = new TaskCompletionSource<bool>();
+            Phone.Post(() => done.SetResult(true));
+            return done.Task;
         }
 
         static IEnumerable<Element> Descendants(Element element)
