@@ -573,6 +573,11 @@ namespace DorvoTix
             }
         }
 
+        async void toolbarSettings_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new SettingsPage(), true);
+        }
+
         async void toolbarAboutLR_Clicked(object sender, EventArgs e)
         {
             if (Device.RuntimePlatform != "Android")
@@ -673,6 +678,11 @@ namespace DorvoTix
                     await Navigation.PushAsync(new LoginPage(m_HMLawService, ReturningLinkRoute.HOME));
                 }
             }
+        }
+
+        async void toolbarArticles_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new ArticlesPage(m_HMLawService), true);
         }
 
         void toolbarPdfFolder_Clicked(object sender, EventArgs e)
