@@ -574,6 +574,11 @@ namespace DorvoTix
             }
         }
 
+        async void toolbarSettings_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new SettingsPage(), true);
+        }
+
         async void toolbarAboutLR_Clicked(object sender, EventArgs e)
         {
             if (Device.RuntimePlatform != "Android")
@@ -674,6 +679,11 @@ namespace DorvoTix
                     await Navigation.PushAsync(new LoginPage(m_HMLawService, ReturningLinkRoute.HOME));
                 }
             }
+        }
+
+        async void toolbarArticles_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new ArticlesPage(m_HMLawService), true);
         }
 
         void toolbarPdfFolder_Clicked(object sender, EventArgs e)
