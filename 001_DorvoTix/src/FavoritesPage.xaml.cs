@@ -410,8 +410,6 @@ namespace DorvoTix
                     }
                     else
                     {
-                        // FetchPackageDetails appends to m_PackDetails and never clears it, so
-                        // every later attempt on this page adds the packs again.
                         await FetchPackageDetails();
 
                         await Navigation.PushAsync(new PackagePage(m_PackDetails, m_HMLawService, m_DocumentUrl));

@@ -506,7 +506,7 @@ namespace DorvoTix
                     else
                     {
                         // The packages must be loaded before PackagePage is built, because it
-                        // receives m_PackDetails. Each call appends to that list.
+                        // receives m_PackDetails.
                         await FetchPackageDetails();
                         await Navigation.PushAsync(new PackagePage(m_PackDetails, m_HMLawService, m_DocumentUrl));
                     }

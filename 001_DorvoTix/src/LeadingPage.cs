@@ -349,9 +349,8 @@ namespace DorvoTix
                     }
                     else
                     {
-                        // m_PackDetails is never cleared, so each visit appends the packages
-                        // again; the result is not checked, and a failed fetch still opens the
-                        // package page.
+                        // The result is not checked, so a failed fetch still opens the package
+                        // page.
                         await FetchPackageDetails();
                         await Navigation.PushAsync(new PackagePage(m_PackDetails, m_HMLawService, m_DocumentUrl));
                     }

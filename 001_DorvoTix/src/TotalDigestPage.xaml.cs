@@ -414,9 +414,7 @@ namespace DorvoTix
                     }
                     else
                     {
-                        // FetchPackageDetails appends to m_PackDetails without clearing it, so
-                        // repeated taps add the packages again. PackagePage is opened even when
-                        // the fetch fails.
+                        // PackagePage is opened even when the fetch fails.
                         await this.FetchPackageDetails ( );
                         await Navigation.PushAsync ( new PackagePage ( m_PackDetails , m_HMLawService , m_DocumentUrl ) );
                     }

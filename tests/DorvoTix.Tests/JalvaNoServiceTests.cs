@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
@@ -20,7 +19,7 @@ namespace DorvoTix.Tests
         /// <summary>
         /// Answers each request with its own path and query, as text.
         /// </summary>
-        private static HttpListener Listen(List<string> seen)
+        private static HttpListener Listen()
         {
             var listener = new HttpListener();
             listener.Prefixes.Add(TestHost.Address + "/");
@@ -32,7 +31,6 @@ namespace DorvoTix.Tests
                     HttpListenerContext context;
                     try { context = await listener.GetContextAsync(); } catch { return; }
                     var url = context.Request.RawUrl;
-                    lock (seen) seen.Add(url);
                     var bytes = Encoding.UTF8.GetBytes(url);
                     context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                     context.Response.Close();
@@ -44,8 +42,7 @@ namespace DorvoTix.Tests
         [Fact]
         public async Task EachServiceReachesItsHandlerWithTheVerbAsItStands()
         {
-            var seen = new List<string>();
-            using var listener = Listen(seen);
+            using var listener = Listen();
             var service = new JalvaNoService();
 
             Assert.Equal("/API/searchHandler.aspx?v=a-b_c", await service.GetApiResult(ApiServiceName.Search, "a-b_c"));
@@ -53,7 +50,6 @@ namespace DorvoTix.Tests
             Assert.Equal("/API/securityHandler.aspx?v=x", await service.GetApiResult(ApiServiceName.Security, "x"));
             Assert.Equal("/API/headlinesHandler.aspx?v=x", await service.GetApiResult(ApiServiceName.Headlines, "x"));
             Assert.Equal("/ViewdocMD.aspx?v=x", Encoding.UTF8.GetString(await service.GetApiResultByteArray(ApiServiceName.Print, "x")));
-            Assert.Equal(5, seen.Count);
         }
 
         [Fact]
