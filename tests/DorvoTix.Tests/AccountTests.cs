@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using Android;
 using DorvoTix.Models;
 using DorvoTix.Services;
 using JalvaNoServer;
-using Microsoft.AspNetCore.Builder;
-using Microsoft.Extensions.DependencyInjection;
 using Xamarin.Forms;
 using Xunit;
 
@@ -271,9 +268,7 @@ namespace DorvoTix.Tests
             Assert.Empty(Phone.Crashes);
         }
 
-        static JalvaNoStore Store =>
-            ((WebApplication)typeof(TheApp).GetField("s_Server", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
-                .Services.GetRequiredService<JalvaNoStore>();
+        static JalvaNoStore Store => TheApp.Store;
 
         // A fresh server stand-in (data as seeded) after a test changed accounts or payments.
         static void RestartServer()

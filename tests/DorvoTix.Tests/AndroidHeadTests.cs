@@ -10,8 +10,6 @@ using DorvoTix.Droid;
 using DorvoTix.Services;
 using Firebase.Messaging;
 using JalvaNoServer;
-using Microsoft.AspNetCore.Builder;
-using Microsoft.Extensions.DependencyInjection;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
@@ -33,8 +31,7 @@ namespace DorvoTix.Tests
         /// <summary>
         /// The in-process server's state.
         /// </summary>
-        private static JalvaNoStore Store
-            => ((WebApplication)typeof(TheApp).GetField("s_Server", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Services.GetRequiredService<JalvaNoStore>();
+        private static JalvaNoStore Store => TheApp.Store;
 
         private static RemoteMessage Push(params string[] pairs)
             => new RemoteMessage(pairs.Select(p => p.Split('=', 2)).ToDictionary(p => p[0], p => p[1]));

@@ -1,14 +1,9 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Android;
 using DorvoTix.Models;
 using DorvoTix.Services;
-using JalvaNoServer;
-using Microsoft.AspNetCore.Builder;
-using Microsoft.Extensions.DependencyInjection;
 using Xamarin.Forms;
 using Xunit;
 
@@ -122,7 +117,7 @@ namespace DorvoTix.Tests
             {
                 TheApp.Tap(Link(headlines, Item(headlines, 1), "Favorite"));
                 Assert.Contains("Marked as favorite (Long)", TheApp.Toasts);
-                Assert.Contains("demo@dorvotix.example:1", Store().Favourites());
+                Assert.Contains("demo@dorvotix.example:1", TheApp.Store.Favourites.Select(f => f.UserName + ":" + f.HeadlineId));
             }
             finally
             {
@@ -161,7 +156,7 @@ namespace DorvoTix.Tests
                 Phone.WaitIdle(TimeSpan.FromSeconds(1));
                 Assert.Empty(TheApp.Alerts);
 
-                Store().SetVersion(AppConstants.AppVersion + 1);
+                SetVersion(AppConstants.AppVersion + 1);
                 Phone.Answer("Update Now");
                 Phone.Run(() => headlines.StartTimerVersion());
                 Phone.WaitIdle(TimeSpan.FromSeconds(1));
@@ -172,7 +167,7 @@ namespace DorvoTix.Tests
             finally
             {
                 Phone.ClockSpeed = 1;
-                Store().SetVersion(AppConstants.AppVersion);
+                SetVersion(AppConstants.AppVersion);
             }
         }
 
@@ -190,11 +185,11 @@ namespace DorvoTix.Tests
                 TheApp.LogIn();
                 Assert.Empty(TheApp.Alerts);
 
-                Store().SetPackEnds(DateTime.Today.AddDays(3));
+                SetPackEnds(DateTime.Today.AddDays(3));
                 Resume();
                 Assert.Contains("Your subscription ends in 3 days. Please renew. (Long)", TheApp.Toasts);
 
-                Store().SetPackEnds(DateTime.Today);
+                SetPackEnds(DateTime.Today);
                 Phone.Answer("Renew Now");
                 Resume();
                 Assert.Contains(TheApp.Alerts, a => a.StartsWith("Renew Subscription: Your Calcutta Legal Reports subscription ends today."));
@@ -318,28 +313,9 @@ namespace DorvoTix.Tests
             view is Layout<View> layout ? layout.Children.SelectMany(Views)
             : view is ContentView content && content.Content != null ? Views(content.Content) : Enumerable.Empty<View>());
 
-        static ServerState Store() => new ServerState();
+        static void SetVersion(int version) => TheApp.Store.Corpus.Accounts.Version = version;
 
-        /// <summary>The in-process server stand-in's state, reached as TheApp keeps it (private), for the
-        /// few values a job needs set: the published app version, the demo user's pack end.</summary>
-        sealed class ServerState
-        {
-            const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-            readonly JalvaNoStore store = ((WebApplication)typeof(TheApp).GetField("s_Server", Any).GetValue(null))
-                .Services.GetRequiredService<JalvaNoStore>();
-
-            static object Get(object o, string name) => o.GetType().GetProperty(name, Any).GetValue(o);
-
-            static void Set(object o, string name, object value) => o.GetType().GetProperty(name, Any).SetValue(o, value);
-
-            public void SetVersion(int version) => Set(Get(Get(store, "Corpus"), "Accounts"), "Version", version);
-
-            public void SetPackEnds(DateTime ends) => Set(((IEnumerable)Get(store, "Users")).Cast<object>()
-                .First(u => (string)Get(u, "UserName") == "demo@dorvotix.example"), "PackEnds", ends);
-
-            public IEnumerable<string> Favourites() => ((IEnumerable)Get(store, "Favourites")).Cast<object>()
-                .Select(f => Get(f, "UserName") + ":" + Get(f, "HeadlineId"));
-        }
+        static void SetPackEnds(DateTime ends) => TheApp.Store.FindUser("demo@dorvotix.example").PackEnds = ends;
 
         /// <summary>The user comes back to the app with the day's reminder not yet given.</summary>
         static void Resume()

@@ -7,6 +7,7 @@ using DorvoTix.Droid;
 using DorvoTix.Services;
 using JalvaNoServer;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
@@ -51,6 +52,11 @@ namespace DorvoTix.Tests
         {
             s_Server = JalvaNoServerHost.StartAsync(TestHost.Address).GetAwaiter().GetResult();
         }
+
+        /// <summary>
+        /// The in-process server stand-in's state (accounts, favourites, sent "SMS", payments).
+        /// </summary>
+        public static JalvaNoStore Store => s_Server.Services.GetRequiredService<JalvaNoStore>();
 
         public static void StopServer()
         {
