@@ -72,6 +72,37 @@ namespace DorvoTix.Tests
         }
 
         [Fact]
+        public void CourtLabelsOfACourtEditionFilterTheFeedAndSelectCourtOpensCourts()
+        {
+            TheApp.Start();
+            Headlines headlines = null;
+            try
+            {
+                // The court grid belongs to editions such as CRIMINAL; their Headlines opens as the app's does.
+                AppConstants.AppSoulPushCourtName = AppConstants.PushNameCRIMINAL;
+                Phone.ClockSpeed = 10;
+                Phone.Run(() => TheApp.Navigation.PushAsync(headlines = new Headlines("")));
+                Assert.True(Phone.WaitUntil(() => headlines.HeadlinesItems.Count > 0));
+                Assert.True(Phone.Get(() => TheApp.Element<Grid>(headlines, "gridCourt").IsVisible));
+
+                TheApp.Tap(TheApp.Element<Label>(headlines, "lblSC"));
+                var supreme = Phone.Get(() => headlines.HeadlinesItems.Select(h => h.LFDocId).ToList());
+                Assert.NotEmpty(supreme);
+                Assert.All(supreme, id => Assert.InRange(id, 1016, 1023));
+
+                TheApp.Tap(TheApp.Element<Label>(headlines, "lblUserCourt"));
+                TheApp.Shown<CourtsPage>();
+            }
+            finally
+            {
+                Phone.ClockSpeed = 1;
+                AppConstants.AppSoulPushCourtName = AppConstants.PushNameCALCUTTA;
+                Phone.Run(() => MessagingCenter.Unsubscribe<Headlines>(headlines, "REMINDER_SUBSCRIPTION"));
+            }
+            Assert.Empty(Phone.Crashes);
+        }
+
+        [Fact]
         public void SortToggleReloadsInTheOtherOrder()
         {
             var headlines = Reloaded();
