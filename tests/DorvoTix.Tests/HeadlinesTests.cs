@@ -92,6 +92,14 @@ namespace DorvoTix.Tests
 
                 TheApp.Tap(TheApp.Element<Label>(headlines, "lblUserCourt"));
                 TheApp.Shown<CourtsPage>();
+                TheApp.Start();
+
+                // A court with no headlines, alone, empties the list.
+                Phone.Run(() => TheApp.Navigation.PushAsync(headlines));
+                Phone.Run(() => headlines.SelectedCourt = "Patna");
+                TheApp.Tap(TheApp.Element<Label>(headlines, "lblSC"));
+                TheApp.Tap(TheApp.Element<Label>(headlines, "lblUserCourt"));
+                Assert.Empty(Phone.Get(() => headlines.HeadlinesItems.ToList()));
             }
             finally
             {
