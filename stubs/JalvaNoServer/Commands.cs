@@ -1,7 +1,7 @@
-// Stand-in for the app's server: answers each command of the verb protocol (/work/coord/protocol.md)
-// in the reply format the app's pages parse: records end "-END_OF_RECORD-\r\n", fields are split on
-// "-END_FIELD-" and never sent empty (the parsers drop empty fields), a record with one field is
-// shown by the pages as a message row.
+// Stand-in for the app's server: answers each command of the verb protocol (MDSystemService's class
+// comment documents it) in the reply format the app's pages parse: records end "-END_OF_RECORD-\r\n",
+// fields are split on "-END_FIELD-" and never sent empty (the parsers drop empty fields), a record with
+// one field is shown by the pages as a message row.
 using System.Globalization;
 using System.Net;
 using System.Text;

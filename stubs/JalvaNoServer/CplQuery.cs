@@ -1,4 +1,4 @@
-// Stand-in for the app's server: evaluates the query text the search pages build (notes B §5.1),
+// Stand-in for the app's server: evaluates the query text the search pages build (SearchPage.RunQuery),
 // e.g. "(((bail):Headnote AND ('NOT'):Headnote AND (murder):Headnote  And (1950<=Year<=2025) ) AND
 // (Criminal ):Subject) AND ('CALCUTTA'):Court ", "(BS1001):Record", "(Saha):Parties".
 // A clause "(values):Field" holds alternatives (words, or 'quoted phrases'); AND, OR and NOT join

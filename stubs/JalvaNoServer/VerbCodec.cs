@@ -1,6 +1,6 @@
-// Stand-in for the app's server: reads and writes the verb cipher that MDSystemService uses
-// (/work/coord/protocol.md): AES-256-CBC, key SHA-256("DorvoTix.MDSystemService.Verb"), a random
-// 16-byte IV in front, Base64Url without padding, fields joined by U+001F.
+// Stand-in for the app's server: reads and writes the verb cipher that MDSystemService uses (its class
+// comment documents it): AES-256-CBC, key SHA-256("DorvoTix.MDSystemService.Verb"), a random 16-byte IV
+// in front, Base64Url without padding, fields joined by U+001F.
 using System.Security.Cryptography;
 using System.Text;
 
