@@ -126,7 +126,8 @@ internal sealed class Commands(JalvaNoStore store)
 
     // ---- transactionHandler.aspx ----
     /// [userName, packageName, referralCoupon] -> the payment page; "Transaction Successful" only
-    /// after a test marked the payment paid (JalvaNoStore.MarkPaymentPaid)
+    /// after a test marked the payment paid (JalvaNoStore.MarkPaymentPaid). Nothing the user typed is
+    /// written into the page, so no user name can make an unpaid order read as paid.
     Reply PaymentPage(string[] f)
     {
         User? user = store.FindUser(Arg(f, 1));
@@ -138,7 +139,7 @@ internal sealed class Commands(JalvaNoStore store)
         string state = store.IsPaid(user.UserName, packageName)
             ? "<p><b>Transaction Successful</b></p>"
             : "<p><b>Transaction pending</b>: no payment has been received for this order.</p>";
-        return Reply.Html($"<h3>Payment</h3><p>Package: {Encode(packageName)}<br/>User: {Encode(user.UserName)}<br/>"
+        return Reply.Html($"<h3>Payment</h3><p>Package: {Encode(packageName)}<br/>"
             + $"Amount: Rs. {(pack.Rate - discount).ToString(Inv)}</p>{state}");
     }
 
@@ -180,8 +181,8 @@ internal sealed class Commands(JalvaNoStore store)
         "GetAppMode" => "PAID",
         // [app] -> the current app version number
         "GetAppVersion" => Corpus.Accounts.Version.ToString(Inv),
-        // [app] -> the about text
-        "GetAppAbout" => Corpus.Accounts.About,
+        // [app] -> the about text of that app ("" for an app it holds no text for)
+        "GetAppAbout" => Corpus.Accounts.About.GetValueOrDefault(Arg(f, 1), ""),
         _ => null
     };
 

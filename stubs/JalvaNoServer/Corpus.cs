@@ -105,7 +105,8 @@ internal sealed class AccountsData
     /// <summary>Discount card (code or mobile number) -> valid till, "dd/MM/yyyy".</summary>
     public Dictionary<string, string> Coupons { get; set; } = [];
     public int Version { get; set; }
-    public string About { get; set; } = "";
+    /// <summary>InternalAppName -> the about text of that app.</summary>
+    public Dictionary<string, string> About { get; set; } = [];
 }
 
 internal sealed class Corpus

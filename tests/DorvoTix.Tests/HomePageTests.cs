@@ -193,7 +193,7 @@ namespace DorvoTix.Tests
             var about = TheApp.Shown<About>();
             Phone.WaitIdle(TimeSpan.FromSeconds(1));
             Assert.Equal(" About Calcutta Legal Reports", Phone.Get(() => TheApp.Element<Label>(about, "lblHeading").Text));
-            Assert.StartsWith("Law reports of the High Courts and the Supreme Court", Phone.Get(() => TheApp.Element<Label>(about, "lblJalvaNo2").Text));
+            Assert.StartsWith("Law reports of the Calcutta High Court and the Supreme Court", Phone.Get(() => TheApp.Element<Label>(about, "lblJalvaNo2").Text));
             Assert.True(Phone.Get(() => TheApp.Element<Frame>(about, "fraLogo").IsVisible));
         }
 

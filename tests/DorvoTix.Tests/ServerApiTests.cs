@@ -207,7 +207,7 @@ namespace DorvoTix.Tests
         {
             Assert.Equal("PAID", await s.ApiGetAppMode());
             Assert.Equal(AppConstants.AppVersion.ToString(), await s.ApiGetAppVersion());
-            Assert.StartsWith("Law reports", await s.ApiGetAppAbout());
+            Assert.StartsWith("Law reports of the Calcutta High Court", await s.ApiGetAppAbout());
         });
     }
 }
