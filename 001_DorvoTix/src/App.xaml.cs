@@ -25,7 +25,7 @@ namespace DorvoTix
         /// <summary>
         /// Platform Notification Service registration Handle
         /// </summary>
-        private static string PNSHandle { get; set; }
+        public static string PNSHandle { get; private set; }
 
         private string m_Court;
 
@@ -36,6 +36,12 @@ namespace DorvoTix
 		{
             m_Court = "";
 			InitializeComponent();   
+
+            // The handle saved in an earlier run, unless Firebase handed one on before the app started.
+            if (PNSHandle == null && Properties.ContainsKey(AppConstants.KEY_PNSHANDLE))
+            {
+                PNSHandle = Properties[AppConstants.KEY_PNSHANDLE].ToString();
+            }
 
             // The court chosen earlier is kept in the persisted Properties; without it the page
             // opens with an empty court.
@@ -82,6 +88,17 @@ namespace DorvoTix
         public static void SavePnsHandle(string token)
         {
             PNSHandle = token;
+
+            // Firebase calls from its own thread, and may call before the app exists; the handle is
+            // kept in Properties for later runs.
+            if (Current != null)
+            {
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    Current.Properties[AppConstants.KEY_PNSHANDLE] = token;
+                    Current.SavePropertiesAsync();
+                });
+            }
         }
 
         /// <summary>

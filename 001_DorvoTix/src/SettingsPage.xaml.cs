@@ -11,7 +11,7 @@ namespace DorvoTix
     {
 
         string tagExp = "";
-        string m_PnsHandle = "";
+        string m_PnsHandle = App.PNSHandle ?? "";
 
         /// <summary>
         /// Member order is the index into the stored "SettingsNotify" string, so reordering or
@@ -90,10 +90,11 @@ namespace DorvoTix
             // and no registration is sent.
             if(!tagExp.Equals(AppConstants.TAG_GENERAL))
             {
-                subsTags = new string[] { tagExp };
+                // The hub takes the tags of the expression each on its own.
+                subsTags = tagExp.Split(new string[] { " && " }, StringSplitOptions.RemoveEmptyEntries);
 
-                // Registration is sent only when a handle is present; nothing in this page assigns
-                // m_PnsHandle, so it stays "".
+                // Registration is sent only when the app holds a push handle (saved by the Android
+                // head when it registers with the hub).
                 if (m_PnsHandle != "")
                 {
                     await Task.Run(async () =>

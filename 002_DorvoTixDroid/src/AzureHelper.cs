@@ -25,8 +25,8 @@ namespace DorvoTix.Droid
                 // The FCM token is used directly as the registration id, and the template body and
                 // tags decide which pushes this device receives.
                 var template = hub.RegisterTemplate(hubRegistrationId, "defaultTemplate", AppConstants.FCMTemplateBody, subscriptionTags);
-                // The toast is built but Show is never called, so nothing appears on screen.
-                Toast.MakeText(Android.App.Application.Context, "Registration Success", ToastLength.Short);
+                // Callers register off the main thread, where Android refuses a toast.
+                Device.BeginInvokeOnMainThread(() => Toast.MakeText(Android.App.Application.Context, "Registration Success", ToastLength.Short).Show());
             }
             catch (Exception e)
             {

@@ -188,6 +188,8 @@ namespace DorvoTix.Droid
                 string pnsRegistrationId = registration.PnsHandle;
                 NotificationHub nHub = new NotificationHub(AppConstants.NotificationHubName, AppConstants.ListenConnectionString, this);
                 TemplateRegistration templateRegistration = nHub.RegisterTemplate(pnsRegistrationId, "defaultTemplate",AppConstants.FCMTemplateBody, AppConstants.SubscriptionTags);
+                App.SaveFcmToken(token);
+                App.SavePnsHandle(pnsRegistrationId);
             }
             catch (Exception e)
             {

@@ -186,7 +186,7 @@ namespace DorvoTix.Tests
             DependencyService.Get<IAzureMessaging>().SendRegistrationToServer("pns-1", new[] { "calcutta" });
             Phone.WaitIdle();
 
-            Assert.Equal(new[] { "Saved (Long)" }, TheApp.Toasts);
+            Assert.Equal(new[] { "Saved (Long)", "Registration Success (Short)" }, TheApp.Toasts);
             var opened = Phone.RecordsOf("activity").Select(a => a.Text).ToArray();
             Assert.Equal(2, opened.Length);
             Assert.Contains("dat=market://details?id=com.example.megadigest", opened[0]);

@@ -164,23 +164,34 @@ namespace DorvoTix.Tests
         }
 
         [Fact]
-        public void NotificationSwitchesAreStored()
+        public void NotificationSwitchesAreStoredAndRegisterTheirTagsForTheDevicesHandle()
         {
             try
             {
-                TheApp.Tap(OpenHome(), "Notification Settings");
+                var home = OpenHome();
+                Phone.IssueToken("fcm-token-g1");
+                Assert.True(Phone.WaitUntil(() => Phone.RecordsOf("hub").Count == 2));
+                Assert.Equal("fcm-token-g1", Phone.Get(() => Application.Current.Properties[AppConstants.KEY_PNSHANDLE]));
+                TheApp.Tap(home, "Notification Settings");
                 var settings = TheApp.Shown<SettingsPage>();
                 Assert.Equal("True:True:True:True", Phone.Get(() => Application.Current.Properties["SettingsNotify"]));
 
-                Phone.Run(() => TheApp.Element<Switch>(settings, "chkCivil").IsToggled = false);
-                Phone.WaitIdle();
-                Assert.Equal("True:False:True:True", Phone.Get(() => Application.Current.Properties["SettingsNotify"]));
+                Phone.Run(() => TheApp.Element<Switch>(settings, "chkRent").IsToggled = false);
+                Assert.True(Phone.WaitUntil(() => TheApp.Toasts.Length == 1));
+                Phone.Run(() => TheApp.Element<Switch>(settings, "chkCriminal").IsToggled = false);
+                Assert.True(Phone.WaitUntil(() => TheApp.Toasts.Length == 2));
+                Assert.Equal("False:True:True:False", Phone.Get(() => Application.Current.Properties["SettingsNotify"]));
+                var template = (WindowsAzure.Messaging.TemplateRegistration)Phone.RecordsOf("hub").Last().Item;
+                Assert.Equal(("fcm-token-g1", "defaultTemplate"), (template.PNSHandle, template.Name));
+                Assert.Equal(new[] { "genearlLaw", "civil", "service" }, template.Tags);
+                Assert.Equal("Registration Success (Short)", TheApp.Toasts[1]);
 
                 TheApp.Tap(OpenHome(), "Notification Settings");
                 settings = TheApp.Shown<SettingsPage>();
-                Assert.False(Phone.Get(() => TheApp.Element<Switch>(settings, "chkCivil").IsToggled));
-                // No push handle is held on this page, so no hub registration is made.
-                Assert.Empty(Phone.RecordsOf("hub"));
+                Assert.False(Phone.Get(() => TheApp.Element<Switch>(settings, "chkRent").IsToggled));
+                // Opening re-registers as each stored choice is set on its switch.
+                Assert.True(Phone.WaitUntil(() => TheApp.Toasts.Length == 2));
+                Assert.Empty(Phone.RecordsOf("log"));
                 Assert.Empty(Phone.Crashes);
             }
             finally { Phone.Run(() => Application.Current.Properties.Remove("SettingsNotify")); }
