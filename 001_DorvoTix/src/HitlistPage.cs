@@ -63,6 +63,9 @@ namespace DorvoTix
 
         private List<Pack> m_PackDetails = new List<Pack>();
         private List<string> m_QueryHistory = new List<string>();
+        // The query of each verb in m_QueryHistory, so a rerun pages on with its own query.
+        private List<string> m_CplQueryHistory = new List<string>();
+        private LfQueryType m_QueryType = LfQueryType.Main;
 
         private MDSystemService m_HMSysService = new MDSystemService();
         private JalvaNoService m_HMLawService;
@@ -90,10 +93,11 @@ namespace DorvoTix
         /// headnotes, and matches is the total headnote count. Each page shows one headnote, so
         /// matches is also the page count.
         /// </summary>
-        public HitlistPage(string cplQuery, string hitContent, int matches, object jalvaNo)
+        public HitlistPage(string cplQuery, string hitContent, int matches, object jalvaNo, LfQueryType queryType = LfQueryType.Main)
         {
             InitializeComponent();
             m_CplQuery = cplQuery;
+            m_QueryType = queryType;
             m_HitContent = hitContent;
             m_Matches = matches;
             SortType = "R";
@@ -102,8 +106,9 @@ namespace DorvoTix
                 lblMatches.HorizontalOptions = LayoutOptions.CenterAndExpand;
 
             //*** LOAD THE FIRST ROUND QUERY URL INTO THE HISTORY *** //
-            string verbFirst = m_HMSysService.MakeEncryptedVerb(m_CplQuery, 1, LfQueryType.Main, 0, 0, "R", "MEGADIG", 0, "F", "FAPI");
+            string verbFirst = m_HMSysService.MakeEncryptedVerb(m_CplQuery, 1, m_QueryType, 0, 0, "R", "MEGADIG", 0, "F", "FAPI");
             m_QueryHistory.Add(verbFirst);
+            m_CplQueryHistory.Add(m_CplQuery);
 
             // The caller must pass a JalvaNoService. Any other type throws InvalidCastException
             // here.
@@ -192,6 +197,7 @@ namespace DorvoTix
             //*** LOAD THE FIRST ROUND QUERY URL INTO THE HISTORY *** //
             string verbFirst = m_HMSysService.MakeEncryptedVerb(m_CplQuery, 1, LfQueryType.Main, 0, 0, "R", "MEGADIG", 0, "F", "FAPI");
             m_QueryHistory.Add(verbFirst);
+            m_CplQueryHistory.Add(m_CplQuery);
 
             m_HMLawService = (JalvaNoService)jalvaNo;
             m_HMSysService = new MDSystemService(m_HMLawService);
@@ -369,8 +375,8 @@ namespace DorvoTix
                 //double and even number to get server page, since 10 pages will be server cached returned
                 m_PagePrevious = ConvertToServerPage(m_PageInit - 1);
                 m_PageNext = ConvertToServerPage(m_PageInit + 1);
-                m_VerbNext = m_HMSysService.MakeEncryptedVerb(m_CplQuery, m_PageNext, LfQueryType.Main, 0, 0, SortType, "MEGADIG", 0, "F", "FAPI");
-                m_VerbPrev = m_HMSysService.MakeEncryptedVerb(m_CplQuery, m_PagePrevious, LfQueryType.Main, 0, 0, SortType, "MEGADIG", 0, "F", "FAPI");
+                m_VerbNext = m_HMSysService.MakeEncryptedVerb(m_CplQuery, m_PageNext, m_QueryType, 0, 0, SortType, "MEGADIG", 0, "F", "FAPI");
+                m_VerbPrev = m_HMSysService.MakeEncryptedVerb(m_CplQuery, m_PagePrevious, m_QueryType, 0, 0, SortType, "MEGADIG", 0, "F", "FAPI");
 
             }
             else
@@ -603,15 +609,15 @@ namespace DorvoTix
         }
 
         /// <summary>
-        /// Always fetches the batch holding the target page, even when it is already loaded, and
-        /// always uses sort "R". The page changes only if the fetch succeeds.
+        /// Always fetches the batch holding the target page, even when it is already loaded, in the
+        /// page's current sort. The page changes only if the fetch succeeds.
         /// </summary>
         private async void NavigateToPage(int gotoPage)
         {
             int sPage = 0; string verb = "";
             bool fetchResult = false;
             sPage = ConvertToServerPage(gotoPage); //server hitlist returns 10 pages of headnotes
-            verb = m_HMSysService.MakeEncryptedVerb(m_CplQuery, sPage, LfQueryType.Main, 0, 0, "R", "MEGADIG", 0, "F", "FAPI");
+            verb = m_HMSysService.MakeEncryptedVerb(m_CplQuery, sPage, m_QueryType, 0, 0, SortType, "MEGADIG", 0, "F", "FAPI");
             fetchResult = await ApiFetchHitlistPage(verb);
             if (fetchResult)
             {

@@ -288,7 +288,7 @@ namespace DorvoTix
             // Special characters are converted before the verb is encrypted. The query always
             // restarts at page 1 with the current SortType.
             string clearTxt = m_HMSysService.ConvertSpecialCharToLFCode(m_CplQuery);
-            string verb = m_HMSysService.MakeEncryptedVerb(clearTxt, 1, LfQueryType.Main, 0, 0, SortType, "MEGADIG", 0, "F", "FAPI") ;
+            string verb = m_HMSysService.MakeEncryptedVerb(clearTxt, 1, m_QueryType, 0, 0, SortType, "MEGADIG", 0, "F", "FAPI") ;
             await SearchApi(verb);
         }
 
@@ -369,9 +369,11 @@ namespace DorvoTix
                     // Only queries with hits are stored, and the index is set to the newest entry
                     // so PREVIOUS steps back from there.
                     m_QueryHistory.Add(verb);
+                    m_CplQueryHistory.Add(m_CplQuery);
                     m_SystemQueryNum = m_QueryHistory.Count - 1;
                     framePrev.IsVisible = true;
                     lblRefine.Text = "Re-refine results";
+                    lblMatches.Text = m_Matches + " Headnotes found, sorted by " + (SortType == "D" ? "Date" : "Relevancy");
                     FillPageBuckets(m_HitContent);
                     // Paging restarts at page 1 for every new result set.
                     m_PageInit = 1;
@@ -421,6 +423,8 @@ namespace DorvoTix
                     responseTxt = await m_HMLawService.GetApiResult(ApiServiceName.Hitlist, verb);
                     m_Matches = hitsFound;
                     m_HitContent = responseTxt;                    
+                    m_CplQuery = m_CplQueryHistory[systemQueryNum];
+                    lblMatches.Text = m_Matches + " Headnotes found, sorted by " + (SortType == "D" ? "Date" : "Relevancy");
                     FillPageBuckets(m_HitContent);
                     m_PageInit = 1;
                     CreatePageNavigators();
@@ -439,7 +443,7 @@ namespace DorvoTix
         /// </summary>
         private async void toolListView_Clicked(object sender, EventArgs e)
         {
-            await Navigation.PushAsync(new HitlistVPage(m_CplQuery, m_HitContent, m_Matches, m_HMLawService));
+            await Navigation.PushAsync(new HitlistVPage(m_CplQuery, m_HitContent, m_Matches, m_HMLawService, m_QueryType));
         }
 
         private void TapGestureRecognizerFullText_Tapped(object sender, EventArgs e)

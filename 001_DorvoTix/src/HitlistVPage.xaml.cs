@@ -26,6 +26,7 @@ namespace DorvoTix
         }
 
         private string m_CplQuery;
+        private Models.LfQueryType m_QueryType;
         private string m_SelectedCourt = "";
         private string m_HitContent;
         private long m_Matches;
@@ -64,7 +65,7 @@ namespace DorvoTix
         private DorvoTix.Services.JalvaNoService m_HMLawService;
         private System.Collections.Generic.IDictionary<string, object> m_AppProperties;
 
-        public HitlistVPage(string cplQuery, string hitContent, int matches, object jalvaNo)
+        public HitlistVPage(string cplQuery, string hitContent, int matches, object jalvaNo, Models.LfQueryType queryType = Models.LfQueryType.Main)
         {
             InitializeComponent();
             Title = AppConstants.AppDisplayName;
@@ -73,6 +74,7 @@ namespace DorvoTix
 
             QueryMatches = matches;
             m_CplQuery = cplQuery;
+            m_QueryType = queryType;
             lblMatches.Text = matches.ToString() + " Headlines found, sorted by Relevancy";
 
             if (Device.RuntimePlatform == "iOS")
@@ -533,7 +535,7 @@ namespace DorvoTix
             string result = "";
 
             IsFetching = true;
-            docEncVerb = m_HMSysService.MakeEncryptedVerb(m_CplQuery, pageNo, Models.LfQueryType.Main, 0, 0, SortType, "MEGADIG", 0, "F", "FAPI", "V");
+            docEncVerb = m_HMSysService.MakeEncryptedVerb(m_CplQuery, pageNo, m_QueryType, 0, 0, SortType, "MEGADIG", 0, "F", "FAPI", "V");
 
             result = await m_HMSysService.ApiFetchHitlistPage(docEncVerb);
             if (result.ToString().Equals("ERRORNET"))
@@ -563,6 +565,8 @@ namespace DorvoTix
         private async void toolbarSort_Clicked(object sender, EventArgs e)
         {
             var tb = (ToolbarItem)sender;
+            // The refilled list is numbered from its first page.
+            m_CurrentPage = 1;
             if (tb.ClassId == "D")
             {
                 SortType = "D";

@@ -398,6 +398,7 @@ namespace DorvoTix
             // The same verb is used for both the count request and the hit-list request in
             // SearchApi.
             verb = m_HMSysService.MakeEncryptedVerb(queryStr, 1, LfQueryType.Citation, 0, 0, "R", "MEGADIG", 0, "F", "FAPI");
+            m_CplQuery = queryStr;
 
             await SearchApi(verb);
         }
@@ -438,9 +439,8 @@ namespace DorvoTix
 
                 m_Matches = hitsFound;
                 m_HitContent = result as string;
-                // m_CplQuery is never assigned on this page, so the hit-list page always receives
-                // an empty string here.
-                await Navigation.PushAsync(new HitlistPage(m_CplQuery, m_HitContent, m_Matches, m_HMLawService), true);
+                // The hit-list page asks for later batches with the citation query and its type.
+                await Navigation.PushAsync(new HitlistPage(m_CplQuery, m_HitContent, m_Matches, m_HMLawService, LfQueryType.Citation), true);
             }
             else
             {

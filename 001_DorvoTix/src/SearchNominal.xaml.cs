@@ -44,7 +44,8 @@ namespace DorvoTix
                 return;
             }
 
-            string cplQuery = "(" + txtParties.Text.Trim() + "):Parties";
+            // One clause a word, joined by AND, so every word typed must be in the parties.
+            string cplQuery = "(" + string.Join("):Parties AND (", txtParties.Text.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) + "):Parties";
 
             if (AppConstants.CourtGridVisible)
             {

@@ -78,11 +78,12 @@ namespace DorvoTix.Tests
             Assert.Equal(new[] { "Legal Reports: Party name is required.",
                 "Legal Reports: No judgment found matching the party name. Please try again using different court or name." }, Alerts());
 
-            TheApp.Type(TheApp.Element<Entry>(nominal, "txtParties"), "Saha");
+            // Every word must be in the parties: Tarun Kanti Ghosh's case is not a hit.
+            TheApp.Type(TheApp.Element<Entry>(nominal, "txtParties"), "Anima Ghosh");
             TheApp.Tap(searchButton);
             var hits = TheApp.Shown<HitlistPage>();
             Assert.Equal("1 Headnotes found, sorted by Relevancy", Phone.Get(() => TheApp.Element<Label>(hits, "lblMatches").Text));
-            Assert.Contains("Ramesh Kumar Saha", Phone.Get(() => ((HtmlWebViewSource)TheApp.Element<WebView>(hits, "hmCaroView").Source).Html));
+            Assert.Contains("Anima Ghosh", Phone.Get(() => ((HtmlWebViewSource)TheApp.Element<WebView>(hits, "hmCaroView").Source).Html));
             Assert.Empty(Phone.Crashes);
         }
 
@@ -118,6 +119,14 @@ namespace DorvoTix.Tests
             TheApp.Tap(TheApp.Element<ImageButton>(citation, "btnSearch"));
             var hits = TheApp.Shown<HitlistPage>();
             Assert.Equal("1 Headnotes found, sorted by Relevancy", Phone.Get(() => TheApp.Element<Label>(hits, "lblMatches").Text));
+            // Later requests of the hit list ask for the same citation.
+            TheApp.Tap(hits, "Sort By Date");
+            Assert.Equal("Go to 1 of 1", Phone.Get(() => TheApp.Element<Label>(hits, "txtFooter").Text));
+            TheApp.Tap(hits, "List View");
+            var list = TheApp.Shown<HitlistVPage>();
+            Assert.True(Phone.WaitUntil(() => list.HeadlinesItems.Count > 0));
+            Assert.Equal(1001, Phone.Get(() => Assert.Single(list.HeadlinesItems).LFDocId));
+            Phone.Run(() => TheApp.Navigation.PopAsync());
 
             Phone.Run(() => TheApp.Navigation.PopAsync());
             TheApp.Shown<SearchCitation>();
@@ -152,16 +161,32 @@ namespace DorvoTix.Tests
             Assert.Equal(tenth, Html());
 
             TheApp.Tap(hits, "Sort By Date");
-            Assert.Equal(matches + " Headnotes found, sorted by Date", Phone.Get(() => TheApp.Element<Label>(hits, "lblMatches").Text));
+            var header = TheApp.Element<Label>(hits, "lblMatches");
+            Assert.Equal(matches + " Headnotes found, sorted by Date", Phone.Get(() => header.Text));
             Assert.Contains("Debasish Pal", Html());     // the newest Calcutta judgment
+            // Go to page keeps the sort that Next pages in.
+            Phone.Answer("10");
+            TheApp.Tap(footer);
+            TheApp.Tap(TheApp.Element<ImageButton>(hits, "btnNext"));
+            var eleventh = Html();
+            Phone.Answer("11");
+            TheApp.Tap(footer);
+            Assert.Equal(eleventh, Html());
             TheApp.Tap(hits, "Sort By Relevance");
 
             Phone.Answer("bail");
             TheApp.Tap(TheApp.Element<Label>(hits, "lblSws"));
             Assert.Equal("Go to 1 of 2", Phone.Get(() => footer.Text));
+            Assert.Equal("2 Headnotes found, sorted by Relevancy", Phone.Get(() => header.Text));
             Assert.True(Phone.Get(() => TheApp.Element<Frame>(hits, "framePrev").IsVisible));
             TheApp.Tap(TheApp.Element<Label>(hits, "lblPrevRefine"));
             Assert.Equal("Go to 1 of " + matches, Phone.Get(() => footer.Text));
+            Assert.Equal(matches + " Headnotes found, sorted by Relevancy", Phone.Get(() => header.Text));
+            // The previous results page on with their own query.
+            Phone.Answer("10");
+            TheApp.Tap(footer);
+            TheApp.Tap(TheApp.Element<ImageButton>(hits, "btnNext"));
+            Assert.Equal("Go to 11 of " + matches, Phone.Get(() => footer.Text));
 
             var fullText = Phone.Get(() => Find<Label>(hits, l => l.Text == "Full Text"));
             TheApp.Tap(fullText);
@@ -197,6 +222,7 @@ namespace DorvoTix.Tests
             Assert.Equal("Page 11", Phone.Get(() => list.HeadlinesItems[10].PageNumber));
 
             TheApp.Tap(list, "Sort By Date");
+            Assert.Equal("Page 1", Phone.Get(() => list.HeadlinesItems[0].PageNumber));
             Assert.Equal("Calcutta High Court", Phone.Get(() => list.HeadlinesItems[0].Court));
             Assert.Equal(1012, Phone.Get(() => list.HeadlinesItems[0].LFDocId));
 
