@@ -194,7 +194,6 @@ namespace DorvoTix
             string state = "";
             string country = "";
             m_CountryCode = txtCC.Text.Replace("+", "");
-            m_Otp = m_HMSysService.GenerateNewOTP();
             m_MobileNum = "+" + m_CountryCode.Trim() + txtMobile.Text.Trim();
             if (pickerState.SelectedItem.ToString() == "")
             {
@@ -212,7 +211,7 @@ namespace DorvoTix
             {
                 country = txtCountry.Text.Trim();
             }
-            apiResult = await m_HMSysService.ApiUpdateTempRegId(m_TempRegId,  txtEmail.Text, m_Otp.ToString(),txtFullName.Text, "NA",m_MobileNum,m_CountryCode,m_Otp,txtFullName.Text, "NA", "NA", "NA",state,"NA",country);  // Update in TempRegistration table
+            apiResult = await m_HMSysService.ApiUpdateTempRegId(m_TempRegId,  txtEmail.Text, "",txtFullName.Text, "NA",m_MobileNum,m_CountryCode,0,txtFullName.Text, "NA", "NA", "NA",state,"NA",country);  // Update in TempRegistration table; the server makes the verification code
             if (apiResult.ToString().Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet", "OK");

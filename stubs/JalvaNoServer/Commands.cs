@@ -4,6 +4,7 @@
 // one field is shown by the pages as a message row.
 using System.Globalization;
 using System.Net;
+using System.Security.Cryptography;
 using System.Text;
 
 namespace JalvaNoServer;
@@ -318,16 +319,16 @@ internal sealed class Commands(JalvaNoStore store)
                 store.TempRegistrations[id] = new JalvaNoStore.TempRegistration();
                 return id.ToString(Inv);
             }
-            case "UpdateTempRegId":         // [id, email, password, name, -, mobile, cc, otp, name, -, -, -, state, -, country] -> TRUE; the OTP goes out by "SMS"
+            case "UpdateTempRegId":         // [id, email, -, name, -, mobile, cc, -, name, -, -, -, state, -, country] -> TRUE; the server makes the OTP (also the first password) and sends it by "SMS"
             {
                 if (!store.TempRegistrations.TryGetValue(long.Parse(Arg(f, 1), Inv), out JalvaNoStore.TempRegistration? reg)
                     || store.FindUser(Arg(f, 2)) != null)
                     return "FALSE";
                 reg.Email = Arg(f, 2).Trim();
-                reg.Password = Arg(f, 3);
                 reg.FullName = Arg(f, 4).Trim();
                 reg.Mobile = Arg(f, 6).Trim();
-                reg.Otp = Arg(f, 8);
+                reg.Otp = RandomNumberGenerator.GetInt32(100000, 1000000).ToString(Inv);
+                reg.Password = reg.Otp;
                 reg.Address = string.Join(", ", new[] { Arg(f, 13), Arg(f, 15) }.Where(p => p != "" && p != "NA"));
                 store.Send(reg.Mobile, reg.Otp + " is your DorvoTix verification code.");
                 return "TRUE";

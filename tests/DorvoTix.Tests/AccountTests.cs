@@ -76,6 +76,7 @@ namespace DorvoTix.Tests
             Assert.Equal("Verify Mobile Number", Phone.Get(() => El<Label>(register, "lblHeading").Text));
             int sent = Store.SentMessages.Count;
             Assert.Matches(@"^SMS to \+919830000009: \d{6} is your", Store.SentMessages.Last());
+            Assert.Equal(0L, El<object>(register, "m_Otp"));   // the server made the code, not the app (1)
             TheApp.Tap(El<Button>(register, "btnResend"));
             Assert.Equal(sent + 1, Store.SentMessages.Count);
 

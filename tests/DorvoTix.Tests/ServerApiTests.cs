@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Android;
 using DorvoTix.Models;
@@ -98,8 +99,8 @@ namespace DorvoTix.Tests
             Assert.Equal("FALSE", await s.ApiValidNewMobile("+919830000001"));
             long id = long.Parse(await s.ApiGetTempRegId());
             Assert.Equal("3", await s.ApiVerifyOtp(id, "123456"));
-            long otp = s.GenerateNewOTP();
-            Assert.Equal("TRUE", await s.ApiUpdateTempRegId(id, email, "secret12", "New Reader", "NA", "9830000099", "+91", otp, "New Reader", "NA", "NA", "NA", "West Bengal", "NA", "India"));
+            Assert.Equal("TRUE", await s.ApiUpdateTempRegId(id, email, "", "New Reader", "NA", "9830000099", "+91", 0, "New Reader", "NA", "NA", "NA", "West Bengal", "NA", "India"));
+            long otp = long.Parse(Regex.Match(TheApp.Store.SentMessages.Last(), @"^SMS to 9830000099: (\d{6}) is your").Groups[1].Value);
             Assert.Equal("TRUE", await s.ApiResendOtp(id, "9830000099", "+91"));
             Assert.Equal("2", await s.ApiVerifyOtp(id, (otp + 1).ToString()));
             Assert.Equal("-2", await s.ApiRegisterNewUser(id, (otp + 1).ToString()));
@@ -110,7 +111,7 @@ namespace DorvoTix.Tests
             s.PersistAuthenticationToken(await s.ApiCreateToken(email));
             Assert.Equal("New Reader", s.GetLoggedInUserFullName());
             Assert.Equal("TRUE", await s.ApiResetPassword(email));
-            Assert.Equal("FALSE", await s.ApiVerifyLogin(email, "secret12", "test"));
+            Assert.Equal("FALSE", await s.ApiVerifyLogin(email, otp.ToString(), "test"));
             Assert.Equal("TRUE", await s.ApiDeleteLogin());
             Assert.False(await s.ApiVerifyToken(s.GetAuthenticationToken()));
             s.LogOutUser();

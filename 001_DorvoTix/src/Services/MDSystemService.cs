@@ -279,7 +279,8 @@ namespace DorvoTix.Services
         /// <summary>Security: [InternalAppName] → a new temporary registration id as integer text.</summary>
         public Task<string> ApiGetTempRegId() => CallApi(ApiServiceName.Security, "GetTempRegId", AppConstants.InternalAppName);
 
-        /// <summary>Security: [tempRegId, email, password, fullName, p5, mobile, countryCode, otp, fullName2, p10, p11, p12, state, p14, country] → "TRUE" when stored.</summary>
+        /// <summary>Security: [tempRegId, email, password, fullName, p5, mobile, countryCode, otp, fullName2, p10, p11, p12, state, p14, country] → "TRUE" when stored.
+        /// The app sends password "" and otp 0: the server makes the one-time code, sends it by SMS and keeps it as the first password.</summary>
         public Task<string> ApiUpdateTempRegId(long tempRegId, string email, string password, string fullName, string p5, string mobile, string countryCode, long otp, string fullName2, string p10, string p11, string p12, string state, string p14, string country) => CallApi(ApiServiceName.Security, "UpdateTempRegId", tempRegId, email, password, fullName, p5, mobile, countryCode, otp, fullName2, p10, p11, p12, state, p14, country);
 
         /// <summary>Security: [tempRegId, mobile, countryCode] → "TRUE" when the OTP was sent again.</summary>
@@ -530,19 +531,6 @@ namespace DorvoTix.Services
         #endregion
 
         #region Helpers
-
-        /// <summary>
-        /// A random six-digit one-time password for registration.
-        /// </summary>
-        public long GenerateNewOTP()
-        {
-            byte[] randomBytes = new byte[4];
-            using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
-            {
-                rng.GetBytes(randomBytes);
-            }
-            return 100000 + BitConverter.ToUInt32(randomBytes, 0) % 900000;
-        }
 
         /// <summary>
         /// Dials the number.
