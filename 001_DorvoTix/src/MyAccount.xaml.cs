@@ -177,7 +177,7 @@ namespace DorvoTix
                 if (retStr.Length > 1)  // If server response is blank means mobile number is not present in the profile. 
                 {
                     loginMobile = retStr[1].Trim();
-                    loginAddress = retStr[2].Trim();
+                    if (retStr.Length > 2) { loginAddress = retStr[2].Trim(); }
                 }
                 lblMobile2.Text = loginMobile.Trim();
                 lblAdd2.Text = loginAddress;
@@ -253,9 +253,9 @@ namespace DorvoTix
 
 
                 // Records end with "-END_OF_RECORD-\r\n" and fields are split on "-END_FIELD-".
-                // Field 0 and field 1 are joined with a space for display, and field 2 must parse
-                // as a whole Int64 amount. For example, fields "A", "B", "-50" give the text "A B"
-                // in red with amount -50.
+                // Field 0 and field 1 are joined with a space for display, and field 2, when
+                // present, must parse as a whole Int64 amount (zero when absent). For example,
+                // fields "A", "B", "-50" give the text "A B" in red with amount -50.
                 var strResults = hitResult.Split(new string[] { "-END_OF_RECORD-\r\n" }, StringSplitOptions.RemoveEmptyEntries);
                 var strRowData = new string[] { "-END_FIELD-" };
                 var strColData = new string[] { ":" };
@@ -281,7 +281,7 @@ namespace DorvoTix
                         Color txtCrDrColour, rowColourBack;
 
                             string dateTransactionDate = strCaseRowData[0].Trim() + " " + strCaseRowData[1].Trim();
-                            Int64 amtTransaction = Convert.ToInt64(strCaseRowData[2].Trim());
+                            Int64 amtTransaction = strCaseRowData.Length > 2 ? Convert.ToInt64(strCaseRowData[2].Trim()) : 0;
 
                             // Only a positive amount counts as a credit and is shown green. Zero
                             // and negatives are shown red.
@@ -356,11 +356,10 @@ namespace DorvoTix
             {
                 // The ledger is fetched only the first time it is opened. Later toggles just show
                 // or hide the rows already loaded.
-                if (m_HeadNotes.Count == 0)
+                if (m_HeadNotes.Count == 0 && IsBusy == false)
                 {
                     SetUIBusy(true);
-                    LoadHeadlinesInfinite();
-                    SetUIBusy(false);
+                    LoadHeadlinesInfinite();   // clears the busy state when the ledger reply arrives
                 }
                 stackLedger.IsVisible = true;
                 // The label text flips between "(Close Details)" and "(View Details)" to match the

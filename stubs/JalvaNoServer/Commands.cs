@@ -1,7 +1,7 @@
 // Stand-in for the app's server: answers each command of the verb protocol (MDSystemService's class
 // comment documents it) in the reply format the app's pages parse: records end "-END_OF_RECORD-\r\n",
-// fields are split on "-END_FIELD-" and never sent empty (the parsers drop empty fields), a record with
-// one field is shown by the pages as a message row.
+// fields are split on "-END_FIELD-" and never sent empty (the parsers drop empty fields; only the licence
+// details leave a missing address empty), a record with one field is shown by the pages as a message row.
 using System.Globalization;
 using System.Net;
 using System.Security.Cryptography;
@@ -372,11 +372,11 @@ internal sealed class Commands(JalvaNoStore store)
                     store.Tokens.Remove(token);
                 return "TRUE";
             }
-            case "GetUserLicDetails":       // [user] -> subscriptions, mobile, address
+            case "GetUserLicDetails":       // [user] -> subscriptions, mobile, address (sent empty when the profile has none)
             {
                 User? user = store.FindUser(Arg(f, 1));
                 return user == null ? "User not found."
-                    : Join(user.Subscription == "" ? "No active subscription" : user.Subscription, user.Mobile, user.Address);
+                    : Join(user.Subscription == "" ? "No active subscription" : user.Subscription, user.Mobile) + EndField + user.Address;
             }
             case "FetchPackageDetails":     // [app] -> packs: rate, description, referral discount %
                 return Records(Corpus.Accounts.Packages.Select(p => Record(p.Rate, p.Description, p.Discount)));

@@ -110,10 +110,18 @@ namespace DorvoTix.Tests
             TheApp.Tap(headlines, "My Account");
             TheApp.Shown<LoginPage>();
 
+            // A profile without an address still shows its mobile number (12).
+            TheApp.Start();
+            TheApp.LogIn("reader3@dorvotix.example", "reader3pass");
+            TheApp.Tap(headlines, "My Account");
+            var account = TheApp.Shown<MyAccount>();
+            Assert.True(Phone.WaitUntil(() => El<Label>(account, "lblMobile2").Text == "+919830000003"));
+            Assert.Equal("", Phone.Get(() => El<Label>(account, "lblAdd2").Text));
+
             TheApp.Start();
             TheApp.LogIn();
             TheApp.Tap(headlines, "My Account");
-            var account = TheApp.Shown<MyAccount>();
+            account = TheApp.Shown<MyAccount>();
             Assert.True(Phone.WaitUntil(() => El<Label>(account, "lblJalvaNo2").Text == Demo));
             Phone.WaitIdle();
             Assert.Equal("Demo Reader", Phone.Get(() => El<Label>(account, "lblName2").Text));
