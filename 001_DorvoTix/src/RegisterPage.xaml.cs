@@ -267,12 +267,13 @@ namespace DorvoTix
         //-------------------------------------------------------------------
         // Verify Otp
         //-------------------------------------------------------------------
-        private void btnVerify_Clicked(object sender, EventArgs e)
+        private async void btnVerify_Clicked(object sender, EventArgs e)
         {
+            if (IsBusy == true) { return; }   // the previous verification is still waiting for its reply
             SetUIBusy(true);
             if ((m_MAXTRY - m_VerifyCount) > 0)
             {
-                VerifyOtp();
+                await VerifyOtp();
             }
             SetUIBusy(false);
             imgWaitOtp.IsVisible = false;
@@ -281,7 +282,7 @@ namespace DorvoTix
         //----------------------------------------------------------------------
         // Verify OTP
         //----------------------------------------------------------------------
-        private async void VerifyOtp()
+        private async Task VerifyOtp()
         {
             string apiResult = "";
             long remainingTry = 0;
@@ -397,10 +398,12 @@ namespace DorvoTix
             if (token.Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet", "OK");
+                return;
             }
             else if (token.Equals("ERROR"))
             {
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
+                return;
             }
 
             SetUIBusy(true);
