@@ -99,7 +99,10 @@ namespace DorvoTix
                     ObservableCollection<Headnote> l_HeadNotes = await FillPageBucketsInfinite(m_HitContent);
 
                     IsFetching = false;
-                    return l_HeadNotes;
+                    // Each unfavorited row moves the later favorites one place up on the server's
+                    // pages, so the page asked for may begin with rows already held; only the
+                    // others are added.
+                    return new ObservableCollection<Headnote>(l_HeadNotes.Where(h => !HeadlinesItems.Any(l_Held => l_Held.FavoriteId == h.FavoriteId)));
                 },
                 OnCanLoadMore = () => HeadlinesItems.Count < 200 && m_HeadNotes.Count == 20
             };

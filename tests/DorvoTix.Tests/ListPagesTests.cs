@@ -182,14 +182,15 @@ namespace DorvoTix.Tests
 
                 Assert.Equal("My Favorites", Phone.Get(() => favorites.Title));
                 Assert.Equal(20, Rows(favorites).Count);
-                ScrollToEnd(favorites);
-                Assert.True(Rows(favorites).Count > 20);
-                Assert.False(Busy(favorites));
-
                 var first = Rows(favorites)[0];
                 TheApp.Tap(RowLabel(favorites, 0, "Unfavorite"));
                 Assert.DoesNotContain(first, Rows(favorites));
                 Assert.Equal(new[] { "Favorite removed (Short)" }, TheApp.Toasts);
+
+                ScrollToEnd(favorites);   // the rest of the 20 left, each once
+                Assert.Equal(20, Rows(favorites).Select(h => h.FavoriteId).Distinct().Count());
+                Assert.Equal(20, Rows(favorites).Count);
+                Assert.False(Busy(favorites));
 
                 var second = Rows(favorites)[0];
                 Phone.Run(() => service.ApiDeleteFavorite(second.FavoriteId, token, AppConstants.AppSoulPushCourtName));
