@@ -270,10 +270,10 @@ namespace DorvoTix
                 ln_HeadnoteId = 0;
 
                 lc_Str_Buffer = ls_Content[i].Split(LC_STR_END_FIELD, StringSplitOptions.RemoveEmptyEntries);
-                // A record with at least two fields is read as six positional fields: doc id,
-                // headline id, text, URL, colour, publish date. Fewer than six fields throws on
-                // the index, and a non-numeric id throws from Convert.ToInt64.
-                if (lc_Str_Buffer.Length >= 2)
+                // A record with at least six fields is read as six positional fields: doc id,
+                // headline id, text, URL, colour, publish date. A non-numeric id throws from
+                // Convert.ToInt64.
+                if (lc_Str_Buffer.Length >= 6)
                 {
                     ln_lfDocId = Convert.ToInt64(lc_Str_Buffer[0]);
                     ln_HeadnoteId = Convert.ToInt64(lc_Str_Buffer[1]);
@@ -321,7 +321,7 @@ namespace DorvoTix
                 }
                 else
                 {
-                    // A record without the field separator becomes a plain text row with zero ids.
+                    // A record with fewer than six fields becomes a plain text row with zero ids.
                     // This is how a message-only response is shown.
                     m_HeadNotes.Add(new Headnote("0", lc_Str_Buffer[0], 0, 0));
                     m_Matches = 1;

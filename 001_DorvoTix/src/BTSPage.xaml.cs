@@ -259,7 +259,7 @@ namespace DorvoTix
                 string[] rs = sourcePage[j].Split(subsplit, StringSplitOptions.RemoveEmptyEntries);
                 // A record needs at least id, link and text separated by "-END_FIELD-". Shorter
                 // records fall through to a placeholder entry.
-                if (rs.Length >= 2)
+                if (rs.Length >= 3)
                 {
                     // Convert.ToInt64 throws on a non-numeric id, which aborts parsing of the
                     // whole page.

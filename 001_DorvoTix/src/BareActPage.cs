@@ -219,9 +219,9 @@ namespace DorvoTix
             for (int i = 0; i < lines.Length; i++)
             {
                 string[] fields = lines[i].Split(lineseparator, StringSplitOptions.RemoveEmptyEntries);
-                // Fields are id, document link and HTML text in that order; fields[2] requires
-                // three fields, and a non-numeric id makes Convert.ToInt64 throw.
-                if (fields.Length >= 2)
+                // Fields are id, document link and HTML text in that order; a shorter record
+                // becomes a plain row below, and a non-numeric id makes Convert.ToInt64 throw.
+                if (fields.Length >= 3)
                 {
                     var hl_id = Convert.ToInt64(fields[0]);
                     var url_pdf = fields[1].Trim();

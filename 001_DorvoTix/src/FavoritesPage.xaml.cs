@@ -262,10 +262,9 @@ namespace DorvoTix
 
                 string[] l_Fields = items[i].Split(separatorsField, StringSplitOptions.RemoveEmptyEntries);
                 // A full record carries at least six fields: headline id, document id, headnote
-                // text, an unused fourth field, favorite id and publish date. The check allows as
-                // few as two, so a record with two to five fields reaches the index reads below
-                // and throws.
-                if (l_Fields.Length >= 2)
+                // text, an unused fourth field, favorite id and publish date. A shorter record
+                // becomes a plain row below.
+                if (l_Fields.Length >= 6)
                 {
                     long l_HeadlineId = Convert.ToInt64(l_Fields[0]);
                     l_Oid = Convert.ToInt32(l_Fields[1]);
@@ -306,8 +305,8 @@ namespace DorvoTix
                 else
 
                 {
-                    // A record with fewer than two fields becomes a plain row that holds only its
-                    // raw text. This also marks the result as a single match.
+                    // A record with fewer than six fields becomes a plain row that holds only its
+                    // first field. This also marks the result as a single match.
                     m_HeadNotes.Add(
                         new Headnote("0", l_Fields[0], 0, 0)
                      );

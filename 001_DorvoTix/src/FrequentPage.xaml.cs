@@ -256,9 +256,9 @@ namespace DorvoTix
                 headline_id = 0;
                 lf_doc_id = 0;
                 hit_header = hit_fields[h_idx].Split(seps_header, StringSplitOptions.RemoveEmptyEntries);
-                // A record with at least two fields is treated as a result; anything shorter is
+                // A record with at least five fields is treated as a result; anything shorter is
                 // shown as a single message row and sets m_Matches.
-                if (hit_header.Length >= 2) //Headnote with header and note text -Success
+                if (hit_header.Length >= 5) //Headnote with header and note text -Success
                 {
                     // Convert.ToInt64 throws on a non-numeric id, unlike the TryParse used for the
                     // document id, which falls back to 0.

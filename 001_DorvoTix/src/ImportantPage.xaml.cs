@@ -374,8 +374,8 @@ namespace DorvoTix
 
         /// <summary>
         /// Each record is split on "-END_FIELD-". Field 0 is the headline id, 1 the document id, 2
-        /// the HTML headnote and 4 the decision date, so a record with 2 to 4 fields throws on
-        /// fields[4]. Convert.ToInt64 throws on a non-numeric headline id, unlike the TryParse used
+        /// the HTML headnote and 4 the decision date; a record with fewer than 5 fields becomes a
+        /// plain row. Convert.ToInt64 throws on a non-numeric headline id, unlike the TryParse used
         /// for the document id.
         /// </summary>
         private async Task<ObservableCollection<Headnote>> FillPageBucketsInfinite(string hitResult)
@@ -412,7 +412,7 @@ namespace DorvoTix
 
                 string[] fields = records[headCount].Split(fieldSeparators, StringSplitOptions.RemoveEmptyEntries);
 
-                if (fields.Length >= 2)
+                if (fields.Length >= 5)
 
                 {
 
@@ -478,7 +478,7 @@ namespace DorvoTix
 
                 {
 
-                    // A record with fewer than two fields, such as a plain server message, is
+                    // A record with fewer than five fields, such as a plain server message, is
                     // shown as a row with ids 0. m_Matches records that this happened.
                     m_HeadNotes.Add(new Headnote("0", fields[0], 0, 0));
 

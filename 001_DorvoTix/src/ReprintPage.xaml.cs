@@ -233,9 +233,9 @@ namespace DorvoTix
                 var lstFields = listRecords[i].Split(new string[] { "-END_FIELD-" }, StringSplitOptions.RemoveEmptyEntries);
 
                 // Fields are read by position: 0 headline id, 1 document id, 2 label text, 4
-                // publish date. Index 4 requires at least five fields even though the check allows
-                // two; Convert.ToInt64 throws on non-numeric ids.
-                if (lstFields.Length >= 2)
+                // publish date, so a result needs at least five fields; Convert.ToInt64 throws on
+                // non-numeric ids.
+                if (lstFields.Length >= 5)
                 {
                     long headlineId = Convert.ToInt64(lstFields[0]);
                     long lfDocID = Convert.ToInt64(lstFields[1]);

@@ -249,10 +249,10 @@ namespace DorvoTix
             {
                 var wordsInChapters = records [ i ].Split ( sepFld , StringSplitOptions.RemoveEmptyEntries );
 
-                // Records with two or more fields are read as headline id, document id, text, one
-                // field that is not read, and publish date. A record with two to four fields fails
-                // at the date field, and non-numeric ids make Convert.ToInt64 throw.
-                if ( wordsInChapters.Length >= 2  )
+                // Records with five or more fields are read as headline id, document id, text, one
+                // field that is not read, and publish date. Non-numeric ids make Convert.ToInt64
+                // throw.
+                if ( wordsInChapters.Length >= 5  )
                 {
                     string hlId = wordsInChapters [ 0 ];
                     string docId = wordsInChapters [ 1 ];
@@ -297,7 +297,7 @@ namespace DorvoTix
                 }
                 else
                 {
-                    // Records that do not split into fields are kept as a single placeholder note
+                    // Records with fewer than five fields are kept as a single placeholder note
                     // with id "0".
                     m_HeadNotes.Add ( new Headnote ( "0" , wordsInChapters [ 0 ] , 0 , 0 ) );
                     m_matches = 1;

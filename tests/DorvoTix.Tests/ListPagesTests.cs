@@ -206,7 +206,53 @@ namespace DorvoTix.Tests
             }
         }
 
+        [Fact]
+        public void EachListShowsARecordShorterThanItsLayoutAsARow()
+        {
+            var jalvaNo = TheApp.Element<object>(TheApp.Start(), "m_HMLawService");
+            TheApp.StopServer();
+            // The token check says yes; every feed sends one item whose fields after the second are blank.
+            var server = Answer(path => path.Contains("securityHandler") ? "TRUE"
+                : "301-END_FIELD-1001-END_FIELD--END_OF_RECORD-\r\n");
+            try
+            {
+                foreach (var open in new Func<Page>[] { () => new ArticlesPage(jalvaNo), () => new BTSPage(jalvaNo), () => new BareActPage(jalvaNo),
+                    () => new FavoritesPage(jalvaNo), () => new FrequentPage(jalvaNo), () => new ImportantPage(jalvaNo),
+                    () => new ReprintPage(jalvaNo), () => new TotalDigestPage(jalvaNo) })
+                {
+                    var list = Loaded(Push(open));
+                    Assert.Empty(Phone.Crashes);
+                    Assert.Equal("301", Rows(list).Last().HeadnoteText);
+                }
+            }
+            finally
+            {
+                server.Close();
+                TheApp.StartServer();
+            }
+        }
+
         // ---- helpers of these tests ----
+
+        /// <summary>Answers each request on the server stand-in's address with the reply to its path.</summary>
+        static System.Net.HttpListener Answer(Func<string, string> reply)
+        {
+            var listener = new System.Net.HttpListener();
+            listener.Prefixes.Add(TestHost.Address + "/");
+            listener.Start();
+            System.Threading.Tasks.Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    System.Net.HttpListenerContext context;
+                    try { context = await listener.GetContextAsync(); } catch { return; }
+                    var bytes = System.Text.Encoding.UTF8.GetBytes(reply(context.Request.Url.AbsolutePath));
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            });
+            return listener;
+        }
 
         static HomePage OpenHome()
         {
