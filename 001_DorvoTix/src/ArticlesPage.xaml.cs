@@ -223,10 +223,10 @@ namespace DorvoTix
                 if (lc_Str_Buffer.Length == 2)
                 {
                     string[] ls_HeadnoteInfo = lc_Str_Buffer[0].Split(LC_STR_DELIMITER, StringSplitOptions.RemoveEmptyEntries);
-                    // This variant expects at least three colon-separated parts in the header
-                    // field. TryParse leaves 0 when a part is not numeric.
-                    int.TryParse(ls_HeadnoteInfo[1].Trim(), out ln_lfDocId);
-                    int.TryParse(ls_HeadnoteInfo[2].Trim(), out ln_HeadnoteId);
+                    // This variant expects three colon-separated parts in the header field.
+                    // TryParse leaves 0 when a part is missing or not numeric.
+                    int.TryParse(ls_HeadnoteInfo.Length > 1 ? ls_HeadnoteInfo[1].Trim() : "", out ln_lfDocId);
+                    int.TryParse(ls_HeadnoteInfo.Length > 2 ? ls_HeadnoteInfo[2].Trim() : "", out ln_HeadnoteId);
                     ls_HeadnoteText = lc_Str_Buffer[1];
                     m_HeadNotes.Add(new Headnote(ls_HeadnoteInfo[0], ls_HeadnoteText, ln_HeadnoteId, ln_lfDocId));
                 }

@@ -214,9 +214,9 @@ namespace DorvoTix
                 {
                     string[] pstr = rs[0].Split(subsplit2, StringSplitOptions.RemoveEmptyEntries);
                     // Field 0 is split on ":" into id, hits and matches. The parsed hits and
-                    // matches stay 0 when TryParse fails.
-                    Int32.TryParse(pstr[1].Trim(), out hits);
-                    Int32.TryParse(pstr[2].Trim(), out matches);
+                    // matches stay 0 when they are missing or TryParse fails.
+                    Int32.TryParse(pstr.Length > 1 ? pstr[1].Trim() : "", out hits);
+                    Int32.TryParse(pstr.Length > 2 ? pstr[2].Trim() : "", out matches);
 
                     m_HeadNotes.Add(new Headnote(pstr[0], rs[1], matches, hits));
                 }

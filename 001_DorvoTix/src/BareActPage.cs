@@ -191,10 +191,10 @@ namespace DorvoTix
                 if (fields.Length == 2)
                 {
                     string[] info = fields[0].Split(infoseparator, StringSplitOptions.RemoveEmptyEntries);
-                    // A record with two fields needs at least three colon-separated parts in its
-                    // first field, or indexing throws; unparsable numbers leave the ids at 0.
-                    int.TryParse(info[1].Trim(), out headnoteid);
-                    int.TryParse(info[2].Trim(), out lfDocId);
+                    // A record with two fields carries three colon-separated parts in its first
+                    // field; missing or unparsable numbers leave the ids at 0.
+                    int.TryParse(info.Length > 1 ? info[1].Trim() : "", out headnoteid);
+                    int.TryParse(info.Length > 2 ? info[2].Trim() : "", out lfDocId);
                     m_HeadNotes.Add(new Headnote(info[0], fields[1], lfDocId, headnoteid));
                 }
                 else

@@ -215,8 +215,8 @@ namespace DorvoTix
                 {
                     string[] l_Headers = l_Fields[0].Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
 
-                    int.TryParse(l_Headers[1].Trim(), out l_RecordIndex);
-                    int.TryParse(l_Headers[2].Trim(), out l_Oid);
+                    int.TryParse(l_Headers.Length > 1 ? l_Headers[1].Trim() : "", out l_RecordIndex);
+                    int.TryParse(l_Headers.Length > 2 ? l_Headers[2].Trim() : "", out l_Oid);
 
                     m_HeadNotes.Add(
                        new Headnote(l_Headers[0], l_Fields[1], l_Oid, l_RecordIndex)

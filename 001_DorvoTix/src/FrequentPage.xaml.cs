@@ -216,8 +216,8 @@ namespace DorvoTix
                 if (hit_header.Length == 2) //Headnote with header and note text -Success
                 {
                     String[] head_info = hit_header[0].Split(seps_header_field, StringSplitOptions.RemoveEmptyEntries);
-                    int.TryParse(head_info[1].Trim(), out headline_id);
-                    int.TryParse(head_info[2].Trim(), out lf_doc_id);
+                    int.TryParse(head_info.Length > 1 ? head_info[1].Trim() : "", out headline_id);
+                    int.TryParse(head_info.Length > 2 ? head_info[2].Trim() : "", out lf_doc_id);
                     m_HeadNotes.Add(new Headnote(head_info[0], hit_header[1], lf_doc_id, headline_id));
                 }
                 else //Search matches errors

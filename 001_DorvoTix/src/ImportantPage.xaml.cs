@@ -346,11 +346,11 @@ namespace DorvoTix
 
                     string[] ids = fields[0].Split(intSeparators, StringSplitOptions.RemoveEmptyEntries);
 
-                    // TryParse leaves the ids at 0 when the text is not numeric. An id segment
-                    // with fewer than three ':' parts throws on the index.
-                    int.TryParse(ids[1].Trim(), out headlineId);
+                    // TryParse leaves the ids at 0 when the text is not numeric, or when the id
+                    // segment has fewer than three ':' parts.
+                    int.TryParse(ids.Length > 1 ? ids[1].Trim() : "", out headlineId);
 
-                    int.TryParse(ids[2].Trim(), out lfDocId);
+                    int.TryParse(ids.Length > 2 ? ids[2].Trim() : "", out lfDocId);
 
                     m_HeadNotes.Add(new Headnote(ids[0], fields[1], lfDocId, headlineId));
 

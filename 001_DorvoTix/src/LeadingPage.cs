@@ -166,8 +166,8 @@ namespace DorvoTix
             FillPageBuckets(m_HitContent);
         }
         /// <summary>
-        /// Parses the older format where field 0 itself holds three ':'-separated parts; it needs
-        /// at least three parts or indexing throws.
+        /// Parses the older format where field 0 itself holds three ':'-separated parts; a missing
+        /// part leaves its number at 0.
         /// </summary>
         private async void FillPageBuckets(string hitResult)
         {
@@ -186,8 +186,8 @@ namespace DorvoTix
                 if (arr2.Length == 2)
                 {
                     string[] arr3 = arr2[0].Split(sep3, StringSplitOptions.RemoveEmptyEntries);
-                    Int32.TryParse(arr3[1].Trim(), out a1);
-                    Int32.TryParse(arr3[2].Trim(), out a2);
+                    Int32.TryParse(arr3.Length > 1 ? arr3[1].Trim() : "", out a1);
+                    Int32.TryParse(arr3.Length > 2 ? arr3[2].Trim() : "", out a2);
 
                     m_HeadNotes.Add(new Headnote(arr3[0], arr2[1], a2, a1));
                 }

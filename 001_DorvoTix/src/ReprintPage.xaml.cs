@@ -201,14 +201,14 @@ namespace DorvoTix
 
                 var lstFields = listRecords[i].Split(new string[] { "-END_FIELD-" }, StringSplitOptions.RemoveEmptyEntries);
 
-                // Two fields means a colon-separated header plus body; lstParts needs at least
-                // three parts, otherwise indexing throws. Unparsable numbers stay 0 from TryParse.
+                // Two fields means a colon-separated header plus body; missing or unparsable
+                // numbers of the header stay 0 from TryParse.
                 if (lstFields.Length == 2)
                 {
                     var lstParts = lstFields[0].Split(sepParts, StringSplitOptions.RemoveEmptyEntries);
 
-                    int.TryParse(lstParts[1].Trim(), out part1);
-                    int.TryParse(lstParts[2].Trim(), out part2);
+                    int.TryParse(lstParts.Length > 1 ? lstParts[1].Trim() : "", out part1);
+                    int.TryParse(lstParts.Length > 2 ? lstParts[2].Trim() : "", out part2);
 
                     m_HeadNotes.Add(new Headnote(lstParts[0], lstFields[1], part2, part1));
                 }

@@ -212,13 +212,13 @@ namespace DorvoTix
 
                 var wordsInChapters = records [ i ].Split ( sepFld , StringSplitOptions.RemoveEmptyEntries );
 
-                // A two-field record's first field is split on ':' and must yield at least three
-                // parts, or indexing throws. Counts that do not parse are left at 0.
+                // A two-field record's first field is split on ':' into three parts. Counts that
+                // are missing or do not parse are left at 0.
                 if ( wordsInChapters.Length == 2 )
                 {
                     var wordsInLegend = wordsInChapters [ 0 ].Split ( sepContent , StringSplitOptions.RemoveEmptyEntries );
-                    int.TryParse ( wordsInLegend [ 1 ].Trim ( ) , out matchTouch );
-                    int.TryParse ( wordsInLegend [ 2 ].Trim ( ) , out matchedTouch );
+                    int.TryParse ( wordsInLegend.Length > 1 ? wordsInLegend [ 1 ].Trim ( ) : "" , out matchTouch );
+                    int.TryParse ( wordsInLegend.Length > 2 ? wordsInLegend [ 2 ].Trim ( ) : "" , out matchedTouch );
 
                     m_HeadNotes.Add ( new Headnote ( wordsInLegend [ 0 ] , wordsInChapters [ 1 ] , matchedTouch , matchTouch ) );
                 }
