@@ -223,10 +223,10 @@ namespace DorvoTix
                 if (lc_Str_Buffer.Length == 2)
                 {
                     string[] ls_HeadnoteInfo = lc_Str_Buffer[0].Split(LC_STR_DELIMITER, StringSplitOptions.RemoveEmptyEntries);
-                    // This variant expects at least three colon-separated parts in the header
-                    // field. TryParse leaves 0 when a part is not numeric.
-                    int.TryParse(ls_HeadnoteInfo[1].Trim(), out ln_lfDocId);
-                    int.TryParse(ls_HeadnoteInfo[2].Trim(), out ln_HeadnoteId);
+                    // This variant expects three colon-separated parts in the header field.
+                    // TryParse leaves 0 when a part is missing or not numeric.
+                    int.TryParse(ls_HeadnoteInfo.Length > 1 ? ls_HeadnoteInfo[1].Trim() : "", out ln_lfDocId);
+                    int.TryParse(ls_HeadnoteInfo.Length > 2 ? ls_HeadnoteInfo[2].Trim() : "", out ln_HeadnoteId);
                     ls_HeadnoteText = lc_Str_Buffer[1];
                     m_HeadNotes.Add(new Headnote(ls_HeadnoteInfo[0], ls_HeadnoteText, ln_HeadnoteId, ln_lfDocId));
                 }
@@ -270,10 +270,10 @@ namespace DorvoTix
                 ln_HeadnoteId = 0;
 
                 lc_Str_Buffer = ls_Content[i].Split(LC_STR_END_FIELD, StringSplitOptions.RemoveEmptyEntries);
-                // A record with at least two fields is read as six positional fields: doc id,
-                // headline id, text, URL, colour, publish date. Fewer than six fields throws on
-                // the index, and a non-numeric id throws from Convert.ToInt64.
-                if (lc_Str_Buffer.Length >= 2)
+                // A record with at least six fields is read as six positional fields: doc id,
+                // headline id, text, URL, colour, publish date. A non-numeric id throws from
+                // Convert.ToInt64.
+                if (lc_Str_Buffer.Length >= 6)
                 {
                     ln_lfDocId = Convert.ToInt64(lc_Str_Buffer[0]);
                     ln_HeadnoteId = Convert.ToInt64(lc_Str_Buffer[1]);
@@ -321,7 +321,7 @@ namespace DorvoTix
                 }
                 else
                 {
-                    // A record without the field separator becomes a plain text row with zero ids.
+                    // A record with fewer than six fields becomes a plain text row with zero ids.
                     // This is how a message-only response is shown.
                     m_HeadNotes.Add(new Headnote("0", lc_Str_Buffer[0], 0, 0));
                     m_Matches = 1;

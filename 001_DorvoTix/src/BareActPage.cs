@@ -191,10 +191,10 @@ namespace DorvoTix
                 if (fields.Length == 2)
                 {
                     string[] info = fields[0].Split(infoseparator, StringSplitOptions.RemoveEmptyEntries);
-                    // A record with two fields needs at least three colon-separated parts in its
-                    // first field, or indexing throws; unparsable numbers leave the ids at 0.
-                    int.TryParse(info[1].Trim(), out headnoteid);
-                    int.TryParse(info[2].Trim(), out lfDocId);
+                    // A record with two fields carries three colon-separated parts in its first
+                    // field; missing or unparsable numbers leave the ids at 0.
+                    int.TryParse(info.Length > 1 ? info[1].Trim() : "", out headnoteid);
+                    int.TryParse(info.Length > 2 ? info[2].Trim() : "", out lfDocId);
                     m_HeadNotes.Add(new Headnote(info[0], fields[1], lfDocId, headnoteid));
                 }
                 else
@@ -219,9 +219,9 @@ namespace DorvoTix
             for (int i = 0; i < lines.Length; i++)
             {
                 string[] fields = lines[i].Split(lineseparator, StringSplitOptions.RemoveEmptyEntries);
-                // Fields are id, document link and HTML text in that order; fields[2] requires
-                // three fields, and a non-numeric id makes Convert.ToInt64 throw.
-                if (fields.Length >= 2)
+                // Fields are id, document link and HTML text in that order; a shorter record
+                // becomes a plain row below, and a non-numeric id makes Convert.ToInt64 throw.
+                if (fields.Length >= 3)
                 {
                     var hl_id = Convert.ToInt64(fields[0]);
                     var url_pdf = fields[1].Trim();

@@ -99,7 +99,10 @@ namespace DorvoTix
                     ObservableCollection<Headnote> l_HeadNotes = await FillPageBucketsInfinite(m_HitContent);
 
                     IsFetching = false;
-                    return l_HeadNotes;
+                    // Each unfavorited row moves the later favorites one place up on the server's
+                    // pages, so the page asked for may begin with rows already held; only the
+                    // others are added.
+                    return new ObservableCollection<Headnote>(l_HeadNotes.Where(h => !HeadlinesItems.Any(l_Held => l_Held.FavoriteId == h.FavoriteId)));
                 },
                 OnCanLoadMore = () => HeadlinesItems.Count < 200 && m_HeadNotes.Count == 20
             };
@@ -212,8 +215,8 @@ namespace DorvoTix
                 {
                     string[] l_Headers = l_Fields[0].Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
 
-                    int.TryParse(l_Headers[1].Trim(), out l_RecordIndex);
-                    int.TryParse(l_Headers[2].Trim(), out l_Oid);
+                    int.TryParse(l_Headers.Length > 1 ? l_Headers[1].Trim() : "", out l_RecordIndex);
+                    int.TryParse(l_Headers.Length > 2 ? l_Headers[2].Trim() : "", out l_Oid);
 
                     m_HeadNotes.Add(
                        new Headnote(l_Headers[0], l_Fields[1], l_Oid, l_RecordIndex)
@@ -259,10 +262,9 @@ namespace DorvoTix
 
                 string[] l_Fields = items[i].Split(separatorsField, StringSplitOptions.RemoveEmptyEntries);
                 // A full record carries at least six fields: headline id, document id, headnote
-                // text, an unused fourth field, favorite id and publish date. The check allows as
-                // few as two, so a record with two to five fields reaches the index reads below
-                // and throws.
-                if (l_Fields.Length >= 2)
+                // text, an unused fourth field, favorite id and publish date. A shorter record
+                // becomes a plain row below.
+                if (l_Fields.Length >= 6)
                 {
                     long l_HeadlineId = Convert.ToInt64(l_Fields[0]);
                     l_Oid = Convert.ToInt32(l_Fields[1]);
@@ -303,8 +305,8 @@ namespace DorvoTix
                 else
 
                 {
-                    // A record with fewer than two fields becomes a plain row that holds only its
-                    // raw text. This also marks the result as a single match.
+                    // A record with fewer than six fields becomes a plain row that holds only its
+                    // first field. This also marks the result as a single match.
                     m_HeadNotes.Add(
                         new Headnote("0", l_Fields[0], 0, 0)
                      );

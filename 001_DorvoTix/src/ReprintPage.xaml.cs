@@ -201,14 +201,14 @@ namespace DorvoTix
 
                 var lstFields = listRecords[i].Split(new string[] { "-END_FIELD-" }, StringSplitOptions.RemoveEmptyEntries);
 
-                // Two fields means a colon-separated header plus body; lstParts needs at least
-                // three parts, otherwise indexing throws. Unparsable numbers stay 0 from TryParse.
+                // Two fields means a colon-separated header plus body; missing or unparsable
+                // numbers of the header stay 0 from TryParse.
                 if (lstFields.Length == 2)
                 {
                     var lstParts = lstFields[0].Split(sepParts, StringSplitOptions.RemoveEmptyEntries);
 
-                    int.TryParse(lstParts[1].Trim(), out part1);
-                    int.TryParse(lstParts[2].Trim(), out part2);
+                    int.TryParse(lstParts.Length > 1 ? lstParts[1].Trim() : "", out part1);
+                    int.TryParse(lstParts.Length > 2 ? lstParts[2].Trim() : "", out part2);
 
                     m_HeadNotes.Add(new Headnote(lstParts[0], lstFields[1], part2, part1));
                 }
@@ -233,9 +233,9 @@ namespace DorvoTix
                 var lstFields = listRecords[i].Split(new string[] { "-END_FIELD-" }, StringSplitOptions.RemoveEmptyEntries);
 
                 // Fields are read by position: 0 headline id, 1 document id, 2 label text, 4
-                // publish date. Index 4 requires at least five fields even though the check allows
-                // two; Convert.ToInt64 throws on non-numeric ids.
-                if (lstFields.Length >= 2)
+                // publish date, so a result needs at least five fields; Convert.ToInt64 throws on
+                // non-numeric ids.
+                if (lstFields.Length >= 5)
                 {
                     long headlineId = Convert.ToInt64(lstFields[0]);
                     long lfDocID = Convert.ToInt64(lstFields[1]);

@@ -212,13 +212,13 @@ namespace DorvoTix
 
                 var wordsInChapters = records [ i ].Split ( sepFld , StringSplitOptions.RemoveEmptyEntries );
 
-                // A two-field record's first field is split on ':' and must yield at least three
-                // parts, or indexing throws. Counts that do not parse are left at 0.
+                // A two-field record's first field is split on ':' into three parts. Counts that
+                // are missing or do not parse are left at 0.
                 if ( wordsInChapters.Length == 2 )
                 {
                     var wordsInLegend = wordsInChapters [ 0 ].Split ( sepContent , StringSplitOptions.RemoveEmptyEntries );
-                    int.TryParse ( wordsInLegend [ 1 ].Trim ( ) , out matchTouch );
-                    int.TryParse ( wordsInLegend [ 2 ].Trim ( ) , out matchedTouch );
+                    int.TryParse ( wordsInLegend.Length > 1 ? wordsInLegend [ 1 ].Trim ( ) : "" , out matchTouch );
+                    int.TryParse ( wordsInLegend.Length > 2 ? wordsInLegend [ 2 ].Trim ( ) : "" , out matchedTouch );
 
                     m_HeadNotes.Add ( new Headnote ( wordsInLegend [ 0 ] , wordsInChapters [ 1 ] , matchedTouch , matchTouch ) );
                 }
@@ -249,10 +249,10 @@ namespace DorvoTix
             {
                 var wordsInChapters = records [ i ].Split ( sepFld , StringSplitOptions.RemoveEmptyEntries );
 
-                // Records with two or more fields are read as headline id, document id, text, one
-                // field that is not read, and publish date. A record with two to four fields fails
-                // at the date field, and non-numeric ids make Convert.ToInt64 throw.
-                if ( wordsInChapters.Length >= 2  )
+                // Records with five or more fields are read as headline id, document id, text, one
+                // field that is not read, and publish date. Non-numeric ids make Convert.ToInt64
+                // throw.
+                if ( wordsInChapters.Length >= 5  )
                 {
                     string hlId = wordsInChapters [ 0 ];
                     string docId = wordsInChapters [ 1 ];
@@ -297,7 +297,7 @@ namespace DorvoTix
                 }
                 else
                 {
-                    // Records that do not split into fields are kept as a single placeholder note
+                    // Records with fewer than five fields are kept as a single placeholder note
                     // with id "0".
                     m_HeadNotes.Add ( new Headnote ( "0" , wordsInChapters [ 0 ] , 0 , 0 ) );
                     m_matches = 1;
