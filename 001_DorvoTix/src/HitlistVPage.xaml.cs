@@ -540,14 +540,14 @@ namespace DorvoTix
             result = await m_HMSysService.ApiFetchHitlistPage(docEncVerb);
             if (result.ToString().Equals("ERRORNET"))
             {
-                IsBusy = false;
+                IsFetching = false;
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return "";
             }
 
             if (result.ToString().Equals("ERROR"))
             {
-                IsBusy = false;
+                IsFetching = false;
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                 return "";
             }
@@ -571,8 +571,13 @@ namespace DorvoTix
             {
                 SortType = "D";
                 // The new first page is fetched before the list is cleared, so the old items stay
-                // visible while the request runs.
+                // visible while the request runs, and stay in their order if it fails.
                 m_HitContent = await FetchHitlistPage(1);
+                if (m_HitContent == "")
+                {
+                    SortType = "R";
+                    return;
+                }
                 var filledBuckets = await FillPageBucketsInfinite(m_HitContent);
                 // Clearing empties the list, so OnLoadMore restarts its page count from the new
                 // first batch.
@@ -586,6 +591,11 @@ namespace DorvoTix
             {
                 SortType = "R";
                 m_HitContent = await FetchHitlistPage(1);
+                if (m_HitContent == "")
+                {
+                    SortType = "D";
+                    return;
+                }
                 var filledBuckets = await FillPageBucketsInfinite(m_HitContent);
                 HeadlinesItems.Clear();
                 HeadlinesItems.AddRange(filledBuckets);

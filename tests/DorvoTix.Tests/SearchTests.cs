@@ -225,6 +225,21 @@ namespace DorvoTix.Tests
             Assert.Equal("Page 1", Phone.Get(() => list.HeadlinesItems[0].PageNumber));
             Assert.Equal("Calcutta High Court", Phone.Get(() => list.HeadlinesItems[0].Court));
             Assert.Equal(1012, Phone.Get(() => list.HeadlinesItems[0].LFDocId));
+            // A sort that cannot fetch keeps the list, its order and the header, and the list free to load.
+            TheApp.StopServer();
+            try
+            {
+                TheApp.Tap(list, "Sort By Relevance");
+            }
+            finally
+            {
+                TheApp.StartServer();
+            }
+            Assert.Equal(new[] { "Headlines: No Internet" }, Alerts());
+            Assert.Equal(10, Phone.Get(() => list.HeadlinesItems.Count));
+            Assert.Equal(1012, Phone.Get(() => list.HeadlinesItems[0].LFDocId));
+            Assert.Equal(matches + " Headlines found, sorted by Date", Phone.Get(() => TheApp.Element<Label>(list, "lblMatches").Text));
+            Assert.False(Phone.Get(() => list.IsFetching));
 
             TheApp.Tap(CellLabel(rows, Phone.Get(() => list.HeadlinesItems[0]), l => l.Text == "Full Text"));
             TheApp.Shown<LoginPage>();
