@@ -325,6 +325,9 @@ namespace DorvoTix
                     }
                 }
             }
+            // A dropped AND/OR at the end leaves the joiner of the word before it behind.
+            if (retVal.EndsWith(" AND "))
+                retVal = retVal.Substring(0, retVal.Length - 4);
             return retVal;
         }
 

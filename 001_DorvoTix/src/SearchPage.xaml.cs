@@ -657,6 +657,9 @@ namespace DorvoTix
                     }
                 }
             }
+            // A dropped AND/OR at the end leaves the joiner of the word before it behind.
+            if (queryString.EndsWith(" AND "))
+                queryString = queryString.Substring(0, queryString.Length - 4);
 
             return queryString;
 

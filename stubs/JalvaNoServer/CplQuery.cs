@@ -2,8 +2,8 @@
 // e.g. "(((bail):Headnote AND ('NOT'):Headnote AND (murder):Headnote  And (1950<=Year<=2025) ) AND
 // (Criminal ):Subject) AND ('CALCUTTA'):Court ", "(BS1001):Record", "(Saha):Parties".
 // A clause "(values):Field" holds alternatives (words, or 'quoted phrases'); AND, OR and NOT join
-// clauses from left to right, a quoted ('NOT') clause negates the clause after it, and the app's
-// $name$ codes are decoded first.
+// clauses from left to right (an operator with no clause after it makes the query malformed: a 400
+// reply), a quoted ('NOT') clause negates the clause after it, and the app's $name$ codes are decoded first.
 using System.Text.RegularExpressions;
 
 namespace JalvaNoServer;
@@ -42,7 +42,7 @@ internal sealed class CplQuery
     {
         Func<Judgment, bool>? result = null;
         string op = "AND";
-        bool negateNext = false;
+        bool negateNext = false, joining = false;
         while (true)
         {
             while (m_Pos < end && char.IsWhiteSpace(m_Text[m_Pos])) m_Pos++;
@@ -61,11 +61,15 @@ internal sealed class CplQuery
                 string word = m_Text[start..m_Pos];
                 if (word.ToUpperInvariant() is "AND" or "OR" or "NOT")
                 {
+                    if (joining)
+                        throw new FormatException("Two operators in a row: " + m_Text);
+                    joining = true;
                     op = word.ToUpperInvariant();
                     continue;
                 }
                 operand = Term([word], "Headnote", wanted);
             }
+            joining = false;
             if (operand == null)
             {
                 negateNext = !negateNext;   // a ('NOT') clause
@@ -88,6 +92,8 @@ internal sealed class CplQuery
                 };
             op = "AND";
         }
+        if (joining)
+            throw new FormatException("An operator ends the query: " + m_Text);
         return result ?? (_ => true);
     }
 

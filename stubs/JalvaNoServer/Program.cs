@@ -33,7 +33,7 @@ public static class JalvaNoServerHost
         return app;
     }
 
-    /// <summary>GET path?v=verb: the command's reply; 400 for a verb that is not one or a command the handler does not serve.</summary>
+    /// <summary>GET path?v=verb: the command's reply; 400 for a verb that is not one (or whose query is malformed) or a command the handler does not serve.</summary>
     static async Task Answer(Commands commands, string handler, HttpContext context)
     {
         string[]? fields = VerbCodec.Decode(context.Request.Query["v"]);

@@ -44,6 +44,13 @@ namespace DorvoTix.Tests
             TheApp.Type(keywords, "zzqx");
             Phone.Run(() => history.NotifyRowTapped(0, null));
             Assert.Equal("bail", Phone.Get(() => keywords.Text));
+            // An operator as the last word joins nothing.
+            TheApp.Type(keywords, "bail AND");
+            TheApp.Tap(searchButton);
+            hits = TheApp.Shown<HitlistPage>();
+            Assert.Equal("3 Headnotes found, sorted by Relevancy", Phone.Get(() => TheApp.Element<Label>(hits, "lblMatches").Text));
+            Phone.Run(() => TheApp.Navigation.PopAsync());
+            TheApp.Shown<SearchPage>();
 
             TheApp.Type(keywords, "zzqx");
             TheApp.Tap(searchButton);
