@@ -522,11 +522,13 @@ namespace DorvoTix
         }
         private async void toolRecent_Clicked(object sender, EventArgs e)
         {
-            // Only off Android is this page also removed explicitly after popping to root.
+            // Only off Android is this page also removed explicitly after popping to root, if it
+            // is still on the stack.
             if (Device.RuntimePlatform != Device.Android)
             {
                 await Navigation.PopToRootAsync();
-                Navigation.RemovePage(this);
+                if (Navigation.NavigationStack.Contains(this))
+                    Navigation.RemovePage(this);
             }
             else
             {

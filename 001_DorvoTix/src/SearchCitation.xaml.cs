@@ -61,6 +61,7 @@ namespace DorvoTix
             InitializeMagazineList();
             m_HMLawService = (JalvaNoService)jalvaNo;
             m_HMSysService = new MDSystemService(m_HMLawService);
+            m_SelectedCourt = courtName;
             m_AppProperties = Xamarin.Forms.Application.Current.Properties;
             SetLoginStatus();
             DarkColor = AppConstants.TitleBarBackgroundColor;
@@ -523,8 +524,9 @@ namespace DorvoTix
             {
                 await Navigation.PopToRootAsync();
                 // On non-Android platforms this page is also removed explicitly after popping to
-                // the root.
-                Navigation.RemovePage(this);
+                // the root, if it is still on the stack.
+                if (Navigation.NavigationStack.Contains(this))
+                    Navigation.RemovePage(this);
             }
             else
             {

@@ -1049,7 +1049,8 @@ namespace DorvoTix
             if (Device.RuntimePlatform != Device.Android)
             {
                 await Navigation.PopToRootAsync();
-                Navigation.RemovePage(this);
+                if (Navigation.NavigationStack.Contains(this))
+                    Navigation.RemovePage(this);
             }
             else
             {
@@ -1064,7 +1065,7 @@ namespace DorvoTix
         /// </summary>
         async void toolHeadnote_Clicked(object sender, EventArgs e)
         {
-            var pages = Navigation.NavigationStack.Where(p => p is SearchPage).ToList();
+            var pages = Navigation.NavigationStack.Where(p => p is SearchPage && p != this).ToList();
             // refresh page
             if (pages.Count > 0)
             {
