@@ -367,6 +367,11 @@ namespace DorvoTix
                 if (hitsFound > 0)
                 {
                     responseTxt = await m_HMLawService.GetApiResult(ApiServiceName.Hitlist, verb);
+                    if (responseTxt.Equals("ERRORNET") || responseTxt.Equals("ERROR"))
+                    {
+                        await DisplayAlert("Headlines", responseTxt.Equals("ERRORNET") ? "No Internet" : "Server is busy. Please try again.", "OK");
+                        return;
+                    }
                     m_Matches = hitsFound;
                     m_HitContent = responseTxt;
                     // Only queries with hits are stored, and the index is set to the newest entry
@@ -424,6 +429,11 @@ namespace DorvoTix
                 if (hitsFound > 0)
                 {
                     responseTxt = await m_HMLawService.GetApiResult(ApiServiceName.Hitlist, verb);
+                    if (responseTxt.Equals("ERRORNET") || responseTxt.Equals("ERROR"))
+                    {
+                        await DisplayAlert("Headlines", responseTxt.Equals("ERRORNET") ? "No Internet" : "Server is busy. Please try again.", "OK");
+                        return;
+                    }
                     m_Matches = hitsFound;
                     m_HitContent = responseTxt;                    
                     m_CplQuery = m_CplQueryHistory[systemQueryNum];

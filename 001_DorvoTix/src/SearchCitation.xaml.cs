@@ -437,6 +437,11 @@ namespace DorvoTix
                 // hit list is fetched, so a failed hit-list fetch still leaves the entry saved.
                 await SaveAppQueryHistory();
                 result = await m_HMLawService.GetApiResult(ApiServiceName.Hitlist, verb);
+                if (result.Equals("ERRORNET") || result.Equals("ERROR"))
+                {
+                    await DisplayAlert("Legal Reports", result.Equals("ERRORNET") ? "No Internet" : "Server is busy. Please try again.", "OK");
+                    return;
+                }
 
                 m_Matches = hitsFound;
                 m_HitContent = result as string;

@@ -90,6 +90,11 @@ namespace DorvoTix
                 string hitResult = await m_HMLawService.GetApiResult(ApiServiceName.Hitlist, verb);
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
+                if (hitResult.Equals("ERRORNET") || hitResult.Equals("ERROR"))
+                {
+                    await DisplayAlert("Legal Reports", hitResult.Equals("ERRORNET") ? "No Internet" : "Server is busy. Please try again.", "OK");
+                    return;
+                }
                 await Navigation.PushAsync(new HitlistPage(cplQuery, hitResult, hitsFound, m_HMLawService), true);
             }
             else

@@ -709,6 +709,11 @@ namespace DorvoTix
                 await SaveAppQueryHistory();
 
                 string hitResult = await m_HMLawService.GetApiResult(ApiServiceName.Hitlist, verb);
+                if (hitResult.Equals("ERRORNET") || hitResult.Equals("ERROR"))
+                {
+                    await DisplayAlert("Legal Reports", hitResult.Equals("ERRORNET") ? "No Internet" : "Server is busy. Please try again.", "OK");
+                    return;
+                }
                 m_Matches = hitsFound;
                 m_HitContent = hitResult;
 
