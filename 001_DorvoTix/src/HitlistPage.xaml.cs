@@ -325,6 +325,9 @@ namespace DorvoTix
                     }
                 }
             }
+            // A dropped AND/OR at the end leaves the joiner of the word before it behind.
+            if (retVal.EndsWith(" AND "))
+                retVal = retVal.Substring(0, retVal.Length - 4);
             return retVal;
         }
 
@@ -364,6 +367,11 @@ namespace DorvoTix
                 if (hitsFound > 0)
                 {
                     responseTxt = await m_HMLawService.GetApiResult(ApiServiceName.Hitlist, verb);
+                    if (responseTxt.Equals("ERRORNET") || responseTxt.Equals("ERROR"))
+                    {
+                        await DisplayAlert("Headlines", responseTxt.Equals("ERRORNET") ? "No Internet" : "Server is busy. Please try again.", "OK");
+                        return;
+                    }
                     m_Matches = hitsFound;
                     m_HitContent = responseTxt;
                     // Only queries with hits are stored, and the index is set to the newest entry
@@ -421,6 +429,11 @@ namespace DorvoTix
                 if (hitsFound > 0)
                 {
                     responseTxt = await m_HMLawService.GetApiResult(ApiServiceName.Hitlist, verb);
+                    if (responseTxt.Equals("ERRORNET") || responseTxt.Equals("ERROR"))
+                    {
+                        await DisplayAlert("Headlines", responseTxt.Equals("ERRORNET") ? "No Internet" : "Server is busy. Please try again.", "OK");
+                        return;
+                    }
                     m_Matches = hitsFound;
                     m_HitContent = responseTxt;                    
                     m_CplQuery = m_CplQueryHistory[systemQueryNum];
@@ -519,11 +532,13 @@ namespace DorvoTix
         }
         private async void toolRecent_Clicked(object sender, EventArgs e)
         {
-            // Only off Android is this page also removed explicitly after popping to root.
+            // Only off Android is this page also removed explicitly after popping to root, if it
+            // is still on the stack.
             if (Device.RuntimePlatform != Device.Android)
             {
                 await Navigation.PopToRootAsync();
-                Navigation.RemovePage(this);
+                if (Navigation.NavigationStack.Contains(this))
+                    Navigation.RemovePage(this);
             }
             else
             {

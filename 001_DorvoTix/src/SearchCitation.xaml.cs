@@ -61,6 +61,7 @@ namespace DorvoTix
             InitializeMagazineList();
             m_HMLawService = (JalvaNoService)jalvaNo;
             m_HMSysService = new MDSystemService(m_HMLawService);
+            m_SelectedCourt = courtName;
             m_AppProperties = Xamarin.Forms.Application.Current.Properties;
             SetLoginStatus();
             DarkColor = AppConstants.TitleBarBackgroundColor;
@@ -436,6 +437,11 @@ namespace DorvoTix
                 // hit list is fetched, so a failed hit-list fetch still leaves the entry saved.
                 await SaveAppQueryHistory();
                 result = await m_HMLawService.GetApiResult(ApiServiceName.Hitlist, verb);
+                if (result.Equals("ERRORNET") || result.Equals("ERROR"))
+                {
+                    await DisplayAlert("Legal Reports", result.Equals("ERRORNET") ? "No Internet" : "Server is busy. Please try again.", "OK");
+                    return;
+                }
 
                 m_Matches = hitsFound;
                 m_HitContent = result as string;
@@ -523,8 +529,9 @@ namespace DorvoTix
             {
                 await Navigation.PopToRootAsync();
                 // On non-Android platforms this page is also removed explicitly after popping to
-                // the root.
-                Navigation.RemovePage(this);
+                // the root, if it is still on the stack.
+                if (Navigation.NavigationStack.Contains(this))
+                    Navigation.RemovePage(this);
             }
             else
             {

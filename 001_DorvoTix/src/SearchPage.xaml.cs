@@ -657,6 +657,9 @@ namespace DorvoTix
                     }
                 }
             }
+            // A dropped AND/OR at the end leaves the joiner of the word before it behind.
+            if (queryString.EndsWith(" AND "))
+                queryString = queryString.Substring(0, queryString.Length - 4);
 
             return queryString;
 
@@ -706,6 +709,11 @@ namespace DorvoTix
                 await SaveAppQueryHistory();
 
                 string hitResult = await m_HMLawService.GetApiResult(ApiServiceName.Hitlist, verb);
+                if (hitResult.Equals("ERRORNET") || hitResult.Equals("ERROR"))
+                {
+                    await DisplayAlert("Legal Reports", hitResult.Equals("ERRORNET") ? "No Internet" : "Server is busy. Please try again.", "OK");
+                    return;
+                }
                 m_Matches = hitsFound;
                 m_HitContent = hitResult;
 
@@ -1046,7 +1054,8 @@ namespace DorvoTix
             if (Device.RuntimePlatform != Device.Android)
             {
                 await Navigation.PopToRootAsync();
-                Navigation.RemovePage(this);
+                if (Navigation.NavigationStack.Contains(this))
+                    Navigation.RemovePage(this);
             }
             else
             {
@@ -1061,7 +1070,7 @@ namespace DorvoTix
         /// </summary>
         async void toolHeadnote_Clicked(object sender, EventArgs e)
         {
-            var pages = Navigation.NavigationStack.Where(p => p is SearchPage).ToList();
+            var pages = Navigation.NavigationStack.Where(p => p is SearchPage && p != this).ToList();
             // refresh page
             if (pages.Count > 0)
             {
