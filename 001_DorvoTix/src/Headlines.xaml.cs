@@ -446,8 +446,10 @@ namespace DorvoTix
             {
                 if (await DisplayAlert("Renew Subscription", $"Your {AppConstants.AppDisplayName} subscription ends today.", "Renew Now", "Later"))
                 {
-                    await FetchPackageDetails();
-                    await Navigation.PushAsync(new PackagePage(m_PackDetails, m_HMLawService));
+                    if (await FetchPackageDetails())
+                    {
+                        await Navigation.PushAsync(new PackagePage(m_PackDetails, m_HMLawService));
+                    }
                 }
             }
             else if (daysLeft > 0 && daysLeft <= 7)
@@ -459,8 +461,10 @@ namespace DorvoTix
             {
                 if (await DisplayAlert("Renew Subscription", $"Your {AppConstants.AppDisplayName} subscription has ended.", "Renew Now", "Later"))
                 {
-                    await FetchPackageDetails();
-                    await Navigation.PushAsync(new PackagePage(m_PackDetails, m_HMLawService));
+                    if (await FetchPackageDetails())
+                    {
+                        await Navigation.PushAsync(new PackagePage(m_PackDetails, m_HMLawService));
+                    }
                 }
             }
             else if (daysLeft >= -15 && daysLeft < -3)
@@ -755,8 +759,10 @@ namespace DorvoTix
                     }
                     else
                     {
-                        await FetchPackageDetails();
-                        await Navigation.PushAsync(new PackagePage(m_PackDetails, m_HMLawService, m_DocumentUrl));
+                        if (await FetchPackageDetails())
+                        {
+                            await Navigation.PushAsync(new PackagePage(m_PackDetails, m_HMLawService, m_DocumentUrl));
+                        }
                     }
                 }
                 else
@@ -903,12 +909,13 @@ namespace DorvoTix
         {
             m_SelectedCourt = AppConstants.AppFixedSelectedCourt;
             // Reuses the first SearchPage already on the stack so its state is kept, handing it
-            // the fixed court before pushing it again.
+            // the fixed court and taking it off the stack before pushing it again on top.
             List<Page> oldPages = Navigation.NavigationStack.ToList().Where(p => p is SearchPage).ToList();
             if (oldPages.Count > 0)
             {
                 SearchPage oldPage = (SearchPage)oldPages[0];
                 oldPage.SelectedCourt = m_SelectedCourt;
+                Navigation.RemovePage(oldPage);
                 await Navigation.PushAsync(oldPage);
             }
             else
@@ -948,12 +955,15 @@ namespace DorvoTix
             if (TokenRslt)
             {
                 long lFavId = 0;
-                // The returned favourite id is parsed but not checked, so the confirmation toast
-                // shows whatever the save returns.
+                // The save returns the favourite's id; "0", "ERROR" or "ERRORNET" mean it was not
+                // saved, and then no confirmation is shown.
                 long.TryParse(await m_HMSysService.ApiSaveFavorite(headlineId,
                                                                   StrToken,
                                                                   AppConstants.AppSoulPushCourtName), out lFavId);
-                DependencyService.Get<IMessage>().LongAlert("Marked as favorite");
+                if (lFavId > 0)
+                {
+                    DependencyService.Get<IMessage>().LongAlert("Marked as favorite");
+                }
             }
             else
             {
@@ -1233,10 +1243,9 @@ namespace DorvoTix
         {
             if (Device.RuntimePlatform != "Android")
             {
-                // Outside Android this page is removed after popping to root, so it is not left
-                // behind on the stack.
+                // Popping to root takes this page off the stack (unless it is the root, which
+                // stays), so there is nothing left to remove.
                 await Navigation.PopToRootAsync();
-                Navigation.RemovePage(this);
             }
             else if (Device.RuntimePlatform == "Android")
             {
@@ -1574,8 +1583,9 @@ namespace DorvoTix
         public async Task<ObservableCollection<Headnote>> FillPageBucketsInfinite(string hitResult)
         {
 
-            // Parsing runs on a worker task, keeping the string splitting off the calling thread.
-            await Task.Run(() => {
+            // Parsing runs on the main thread: m_HeadNotes is read there (OnCanLoadMore and the
+            // lists that copy it), so it must not be cleared and filled from a worker thread.
+            await Device.InvokeOnMainThreadAsync(() => {
                 
 
                     string[] stringSeparators = new string[] { "-END_OF_RECORD-\r\n" };
@@ -1599,8 +1609,8 @@ namespace DorvoTix
 
 
                         // Fields: 0 "headlineId:lfDocId", 1 headnote HTML, 3 colour, 4-7 share,
-                        // favourite, full text and show flags, 8 publish date, 9 link URL ("NA" for a
-                        // judgment), 11 decided-on text, 12 its visibility.
+                        // favourite, full text and show flags, 8 publish date; optional: 9 link URL
+                        // ("NA" for a judgment), 11 decided-on text, 12 its visibility.
                         string[] fieldList = arrayResultList[i].Split(stringField, StringSplitOptions.RemoveEmptyEntries);
 
                         if (fieldList.Length >= 9)
@@ -1627,12 +1637,12 @@ namespace DorvoTix
                             // Id and link URL (field 9; "NA" for a judgment) are joined with the same
                             // field marker the server uses, so the full-text tap can split LFDocInfo
                             // back into the id and the URL it opens, as for a pushed headline.
-                            string lfInfo = lfDocId.ToString()+"-END_FIELD-"+fieldList[9].Trim();
+                            string lfInfo = lfDocId.ToString()+"-END_FIELD-"+(fieldList.Length > 9 ? fieldList[9].Trim() : "NA");
 
 
 
-                        string dodText = fieldList[11].Trim();
-                        bool dodVisible = Convert.ToBoolean(fieldList[12].Trim());
+                        string dodText = fieldList.Length > 11 ? fieldList[11].Trim() : "";
+                        bool dodVisible = fieldList.Length > 12 && Convert.ToBoolean(fieldList[12].Trim());
 
 
                         double fnt = m_HMSysService.CalculateFontSize();

@@ -263,11 +263,12 @@ namespace DorvoTix
                             DependencyService.Get<Services.IMessage>().ShortAlert("Zero print credits available.");
                         }
                         else {
-                            await FetchPackageDetails();
-                            // The package page is pushed even when FetchPackageDetails returned
-                            // false after its error alert, so it may receive an empty or partial
-                            // list.
-                            await Navigation.PushAsync(new PackagePage(m_PackDetails, m_HMLawService, m_JudgmentUrl));
+                            // The package page opens only when the packs were fetched; after a
+                            // failed fetch its error alert is all the user sees.
+                            if (await FetchPackageDetails())
+                            {
+                                await Navigation.PushAsync(new PackagePage(m_PackDetails, m_HMLawService, m_JudgmentUrl));
+                            }
                         }
                     }
                     else {
@@ -416,15 +417,13 @@ namespace DorvoTix
         }
 
         /// <summary>
-        /// Returns to the root page. On non-Android platforms this page is also removed from the
-        /// stack explicitly.
+        /// Returns to the root page; popping to root also takes this page off the stack.
         /// </summary>
         private async void toolRecent_Clicked(object sender, EventArgs e)
         {
             if (Device.RuntimePlatform != "Android")
             {
                 await Navigation.PopToRootAsync();
-                Navigation.RemovePage(this);
             }
             else {
                 await Navigation.PopToRootAsync();

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Linq;
 using Android;
 using DorvoTix.Models;
@@ -35,6 +37,13 @@ namespace DorvoTix.Tests
                 Phone.ClockSpeed = 1;
                 TheApp.StartServer();
             }
+
+            // A record of just the nine fields the parser asks for (no link, no decided-on text) is a headline too.
+            var nine = Phone.Run(() => headlines.FillPageBucketsInfinite(string.Join("-END_FIELD-",
+                "2:1002", "<b>Headnote</b>", "Calcutta High Court", "#FFFFFF", "True", "True", "True", "True", "01 Apr 2025") + "-END_OF_RECORD-\r\n"));
+            var only = Assert.Single(nine);
+            Assert.Equal((2L, 1002L, "01 Apr 2025", false), (only.HeadlineId, only.LFDocId, only.PublishDate, only.DODTextVisible));
+            TheApp.Tap(TheApp.Element<Label>(headlines, "lblAll"));
             Assert.Empty(Phone.Crashes);
         }
 
@@ -42,7 +51,20 @@ namespace DorvoTix.Tests
         public void ScrollingToTheEndAppendsTheNextPage()
         {
             var headlines = Reloaded();
-            ScrollToEnd(headlines);
+            // Each page is parsed into the page's collection on the main thread, where the list reads it.
+            var parsed = TheApp.Element<ObservableCollection<Headnote>>(headlines, "m_HeadNotes");
+            var offMain = 0;
+            NotifyCollectionChangedEventHandler changed = (s, e) => { if (!Phone.IsMainThread) offMain++; };
+            parsed.CollectionChanged += changed;
+            try
+            {
+                ScrollToEnd(headlines);
+            }
+            finally
+            {
+                parsed.CollectionChanged -= changed;
+            }
+            Assert.Equal(0, offMain);
             Assert.Equal(33, Phone.Get(() => headlines.HeadlinesItems.Count));
             ScrollToEnd(headlines);
             Assert.Equal(33, Phone.Get(() => headlines.HeadlinesItems.Count));
@@ -264,6 +286,22 @@ namespace DorvoTix.Tests
             Opens<About>("About Brightline Press");
             Opens<MyAccount>("My Account");
             Assert.Equal(ReturningLinkRoute.HOME, TheApp.Element<object>(Opens<LoginPage>("Login"), "m_ReturnLinkType"));
+
+            // The search icon of a Headlines opened over a SearchPage brings that SearchPage back on top.
+            var search = Opens<SearchPage>("searchbar.png");
+            var over = new Headlines("");
+            try
+            {
+                Phone.Run(() => TheApp.Navigation.PushAsync(over));
+                TheApp.Shown<Headlines>();
+                Phone.Run(() => ((IMenuItemController)over.ToolbarItems.First(t => Icon(t) == "searchbar.png")).Activate());
+                Assert.Same(search, TheApp.Shown<SearchPage>());
+                Assert.Equal(new Page[] { headlines, over, search }, Phone.Get(() => TheApp.Navigation.Navigation.NavigationStack.ToArray()));
+            }
+            finally
+            {
+                Phone.Run(() => MessagingCenter.Unsubscribe<Headlines>(over, "REMINDER_SUBSCRIPTION"));
+            }
 
             TheApp.Start();
             TheApp.Tap(headlines, "View Downloaded PDF");

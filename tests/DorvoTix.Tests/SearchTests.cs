@@ -261,6 +261,19 @@ namespace DorvoTix.Tests
                 TheApp.Tap(judgment, "Citation Search");
                 TheApp.Shown<SearchCitation>();
 
+                // No credits and the licence refused: Print lists the packs, and a second Print lists them once.
+                TheApp.Start();
+                TheApp.LogIn("reader2@dorvotix.example", "reader2pass");
+                TheApp.Tap(CellLabel(list, first, l => l.ClassId == first.LFDocInfo));
+                judgment = TheApp.Shown<JudgmentPage>();
+                Assert.True(Phone.WaitUntil(() => TheApp.Element<Label>(judgment, "lblCredits").Text == "0 Print Credits Available"));
+                TheApp.Tap(judgment, "Print PDF");
+                TheApp.Shown<PackagePage>();
+                Phone.Run(() => TheApp.Navigation.PopAsync(false));
+                TheApp.Tap(TheApp.Shown<JudgmentPage>(), "Print PDF");
+                var packs = TheApp.Shown<PackagePage>();
+                Assert.Equal(2, Phone.Get(() => TheApp.Element<List<Pack>>(packs, "m_PackDetails").Count));
+
                 // Opened from a link without a document: nothing to print, the menu kept.
                 TheApp.Start();
                 TapIcon(headlines, "homeicon.png");
