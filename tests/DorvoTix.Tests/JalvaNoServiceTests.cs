@@ -17,7 +17,7 @@ namespace DorvoTix.Tests
         public void Dispose() => TheApp.StartServer();
 
         /// <summary>
-        /// Answers each request with its own path and query, as text.
+        /// Answers each request with its own path and query, as text; the verb "fail" with a server error.
         /// </summary>
         private static HttpListener Listen()
         {
@@ -32,6 +32,7 @@ namespace DorvoTix.Tests
                     try { context = await listener.GetContextAsync(); } catch { return; }
                     var url = context.Request.RawUrl;
                     var bytes = Encoding.UTF8.GetBytes(url);
+                    context.Response.StatusCode = url.EndsWith("=fail") ? 500 : 200;
                     context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                     context.Response.Close();
                 }
@@ -50,6 +51,8 @@ namespace DorvoTix.Tests
             Assert.Equal("/API/securityHandler.aspx?v=x", await service.GetApiResult(ApiServiceName.Security, "x"));
             Assert.Equal("/API/headlinesHandler.aspx?v=x", await service.GetApiResult(ApiServiceName.Headlines, "x"));
             Assert.Equal("/ViewdocMD.aspx?v=x", Encoding.UTF8.GetString(await service.GetApiResultByteArray(ApiServiceName.Print, "x")));
+            Assert.Equal("ERROR", await service.GetApiResult(ApiServiceName.Search, "fail"));
+            Assert.Null(await service.GetApiResultByteArray(ApiServiceName.Print, "fail"));
         }
 
         [Fact]

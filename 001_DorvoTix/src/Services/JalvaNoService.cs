@@ -112,13 +112,13 @@ namespace DorvoTix.Services
                 // timeout covers the download as well as the headers.
                 HttpResponseMessage httpResponseMessage  = await hmHttpClient.GetAsync(fullApiUrl, HttpCompletionOption.ResponseContentRead);
                 byte[] receivedByteArray = httpResponseMessage.Content == null ? null : await httpResponseMessage.Content.ReadAsByteArrayAsync();
-                // The status code is read but not used: an error page body is returned just like a
-                // successful one.
+                // An error status gives null, as the catch blocks do, rather than the error page's
+                // bytes.
                 bool success = httpResponseMessage.IsSuccessStatusCode;
 
-                // Null here means the response had no content; callers also get null from the
-                // catch blocks, so they cannot tell the two cases apart.
-                return receivedByteArray;
+                // Null here means the response had no content or an error status; callers also get
+                // null from the catch blocks, so they cannot tell these cases apart.
+                return success ? receivedByteArray : null;
             }
             catch (HttpRequestException)
             {
@@ -167,12 +167,12 @@ namespace DorvoTix.Services
                     hmHttpClient.GetAsync(fullApiUrl, HttpCompletionOption.ResponseContentRead);
                 var receivedPayload = httpResponseMessage.Content == null ? null :
                     await httpResponseMessage.Content.ReadAsStringAsync();
-                // As in the byte version, a non-success status still returns the body text.
+                // As in the byte version, a non-success status is a failure: "ERROR", not the body text.
                 var success = httpResponseMessage.IsSuccessStatusCode;
 
                 // A response with no content makes ToString throw on null, which the general catch
                 // turns into "ERROR".
-                return receivedPayload.ToString();
+                return success ? receivedPayload.ToString() : "ERROR";
             }
             catch (HttpRequestException)
             {
