@@ -103,10 +103,15 @@ namespace DorvoTix.Droid
             var intent = new Intent(this, typeof(MainActivity));
             intent.AddFlags(ActivityFlags.ClearTop);
             intent.PutExtra("message", body);
+            DateTime date = new DateTime(2020, 1, 1);
+
+            // Same overflowing tick difference as in FirebaseIntentService, used as a per-call id
+            // so notifications do not replace each other.
+            notifId = (int)(DateTime.Now.Ticks - date.Ticks);
             // OneShot lets the intent fire only once, and Immutable is required for targets of API
-            // 31 and above. Request code 0 with the same component means later notifications share
-            // one PendingIntent, and the newest extras win only if the existing one is replaced.
-            PendingIntent pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.Immutable | PendingIntentFlags.OneShot);
+            // 31 and above. The notification's id is also the request code, so each notification
+            // has a PendingIntent of its own with its own extras.
+            PendingIntent pendingIntent = PendingIntent.GetActivity(this, notifId, intent, PendingIntentFlags.Immutable | PendingIntentFlags.OneShot);
 
             AndroidX.Core.App.NotificationCompat.BigTextStyle bigTextStyle = new AndroidX.Core.App.NotificationCompat.BigTextStyle();
             bigTextStyle.BigText(body);
@@ -147,11 +152,6 @@ namespace DorvoTix.Droid
                 builder.SetChannelId(AppConstants.NotificationChannelName);
             }
             var notifManager = NotificationManager.FromContext(this);
-            DateTime date = new DateTime(2020, 1, 1);
-
-            // Same overflowing tick difference as in FirebaseIntentService, used as a per-call id
-            // so notifications do not replace each other.
-            notifId = (int)(DateTime.Now.Ticks - date.Ticks);
             notifManager.Notify(notifId, builder.Build());
         }
 

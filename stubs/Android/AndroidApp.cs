@@ -110,6 +110,11 @@ namespace Android.Content
 
         public string GetStringExtra(string name) => extras?.GetString(name);
 
+        /// <summary>Equal for intent resolution: action, data, type, package and class; extras and flags aside.</summary>
+        public bool FilterEquals(Intent other)
+            => other != null && Action == other.Action && Data?.ToString() == other.Data?.ToString() && Type == other.Type
+                && Package == other.Package && ComponentType == other.ComponentType;
+
         void Put(string name, object value) => (extras ??= new Bundle()).Put(name, value);
 
         public override string ToString()
@@ -271,18 +276,42 @@ namespace Android.App
     }
 
     /// <summary>An intent the system starts later for the app, e.g. when its notification is tapped (Send).</summary>
+    /// <summary>As on Android, asking again for the same request code and an equal intent (extras aside) gives
+    /// the pending intent made first, with its extras; a one-shot one is cancelled when sent, and a cancelled
+    /// one starts nothing.</summary>
     public class PendingIntent
     {
-        PendingIntent(Context context, Intent intent, PendingIntentFlags flags) { Context = context; Intent = intent; Flags = flags; }
+        static readonly List<PendingIntent> pending = new List<PendingIntent>();
+        readonly int requestCode;
+
+        PendingIntent(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { Context = context; this.requestCode = requestCode; Intent = intent; Flags = flags; }
 
         public Context Context { get; }
         public Intent Intent { get; }
         public PendingIntentFlags Flags { get; }
 
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
-            => new PendingIntent(context, intent, flags);
+        {
+            lock (pending)
+            {
+                var made = pending.FirstOrDefault(p => p.requestCode == requestCode && p.Intent.FilterEquals(intent));
+                if (made == null)
+                    pending.Add(made = new PendingIntent(context, requestCode, intent, flags));
+                return made;
+            }
+        }
 
-        public void Send() => Context.StartActivity(Intent);
+        public void Send()
+        {
+            lock (pending)
+            {
+                if (!pending.Contains(this))
+                    return;
+                if (Flags.HasFlag(PendingIntentFlags.OneShot))
+                    pending.Remove(this);
+            }
+            Context.StartActivity(Intent);
+        }
 
         public override string ToString() => "PendingIntent { " + Intent + " }";
     }

@@ -98,7 +98,15 @@ namespace DorvoTix.Tests
             var top = Phone.Get(() => headlines.HeadlinesItems[0]);
             Assert.Equal(("New judgment on bail", 77L, 1001L, "Full Text", false), (top.HeadnoteText, top.HeadlineId, top.LFDocId, top.FullTextLabel, top.FavoriteVisible));
             Assert.Equal(21, Phone.Get(() => headlines.HeadlinesItems.Count));
-            Phone.Run(() => headlines.HeadlinesItems.RemoveAt(0));
+
+            // A second notification's tap carries its own message.
+            Phone.DeliverPush(Push("message=Rent appeal allowed", "id=78", "lfdocid=1002", "showshare=true", "showfav=false",
+                "showfulltext=true", "backcolor=#FFFFFF", "title=Calcutta Legal Reports"));
+            Phone.WaitIdle();
+            var second = (Notification)Phone.RecordsOf("notification")[1].Item;
+            Assert.Equal("New judgment on bail", shown.ContentIntent.Intent.GetStringExtra("message"));
+            Assert.Equal("Rent appeal allowed", second.ContentIntent.Intent.GetStringExtra("message"));
+            Phone.Run(() => { headlines.HeadlinesItems.RemoveAt(0); headlines.HeadlinesItems.RemoveAt(0); });
             Assert.Empty(Phone.Crashes);
         }
 
