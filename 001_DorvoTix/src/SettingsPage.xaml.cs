@@ -87,22 +87,19 @@ namespace DorvoTix
             tagExp = GetTagExpression();
 
             // When every category is on, or every category is off, the expression is TAG_GENERAL
-            // and no registration is sent.
-            if(!tagExp.Equals(AppConstants.TAG_GENERAL))
-            {
-                // The hub takes the tags of the expression each on its own.
-                subsTags = tagExp.Split(new string[] { " && " }, StringSplitOptions.RemoveEmptyEntries);
+            // alone, and it is registered like any other choice so it replaces the one before.
+            // The hub takes the tags of the expression each on its own.
+            subsTags = tagExp.Split(new string[] { " && " }, StringSplitOptions.RemoveEmptyEntries);
 
-                // Registration is sent only when the app holds a push handle (saved by the Android
-                // head when it registers with the hub).
-                if (m_PnsHandle != "")
+            // Registration is sent only when the app holds a push handle (saved by the Android
+            // head when it registers with the hub).
+            if (m_PnsHandle != "")
+            {
+                await Task.Run(async () =>
                 {
-                    await Task.Run(async () =>
-                    {
-                        DependencyService.Get<Services.IAzureMessaging>().SendRegistrationToServer(m_PnsHandle, subsTags);
-                    });
-                }
-            }            
+                    DependencyService.Get<Services.IAzureMessaging>().SendRegistrationToServer(m_PnsHandle, subsTags);
+                });
+            }
         }
 
         private string GetTagExpression()
@@ -124,12 +121,12 @@ namespace DorvoTix
             else 
             {                
 
-                // Civil is appended to TAG_GENERAL, so tagStr is never "" in this branch and each
-                // later category is also joined with " && ". Example: civil and rent on gives
-                // TAG_GENERAL && TAG_CIVIL && TAG_RENT.
+                // Only the categories that are on, joined with " && ". Example: civil and rent on
+                // gives TAG_CIVIL && TAG_RENT.
+                tagStr = "";
                 if (chkCivil.IsToggled)
                 {
-                    tagStr += " && " + AppConstants.TAG_CIVIL;
+                    tagStr = AppConstants.TAG_CIVIL;
                 }
 
                 if (chkCriminal.IsToggled)

@@ -183,7 +183,7 @@ namespace DorvoTix.Tests
                 Assert.Equal("False:True:True:False", Phone.Get(() => Application.Current.Properties["SettingsNotify"]));
                 var template = (WindowsAzure.Messaging.TemplateRegistration)Phone.RecordsOf("hub").Last().Item;
                 Assert.Equal(("fcm-token-g1", "defaultTemplate"), (template.PNSHandle, template.Name));
-                Assert.Equal(new[] { "genearlLaw", "civil", "service" }, template.Tags);
+                Assert.Equal(new[] { "civil", "service" }, template.Tags);
                 Assert.Equal("Registration Success (Short)", TheApp.Toasts[1]);
 
                 TheApp.Tap(OpenHome(), "Notification Settings");
@@ -191,6 +191,12 @@ namespace DorvoTix.Tests
                 Assert.False(Phone.Get(() => TheApp.Element<Switch>(settings, "chkRent").IsToggled));
                 // Opening re-registers as each stored choice is set on its switch.
                 Assert.True(Phone.WaitUntil(() => TheApp.Toasts.Length == 2));
+                // Every category on again registers the general tag alone in place of the narrower choice.
+                Phone.Run(() => TheApp.Element<Switch>(settings, "chkRent").IsToggled = true);
+                Assert.True(Phone.WaitUntil(() => TheApp.Toasts.Length == 3));
+                Phone.Run(() => TheApp.Element<Switch>(settings, "chkCriminal").IsToggled = true);
+                Assert.True(Phone.WaitUntil(() => TheApp.Toasts.Length == 4));
+                Assert.Equal(new[] { "genearlLaw" }, ((WindowsAzure.Messaging.TemplateRegistration)Phone.RecordsOf("hub").Last().Item).Tags);
                 Assert.Empty(Phone.RecordsOf("log"));
                 Assert.Empty(Phone.Crashes);
             }
