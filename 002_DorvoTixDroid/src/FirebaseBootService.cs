@@ -94,7 +94,19 @@ namespace DorvoTix.Droid
             sWakeLock.Acquire();
 
             intent.SetClass(context, typeof(FirebaseIntentService));
-            context.StartService(intent);
+            try
+            {
+                context.StartService(intent);
+            }
+            catch
+            {
+                // A service that does not start never reaches OnHandleIntent's release.
+                lock (LOCK)
+                {
+                    sWakeLock.Release();
+                }
+                throw;
+            }
         }
 
         /// <summary>
