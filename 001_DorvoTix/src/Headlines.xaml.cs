@@ -1243,9 +1243,11 @@ namespace DorvoTix
         {
             if (Device.RuntimePlatform != "Android")
             {
-                // Popping to root takes this page off the stack (unless it is the root, which
-                // stays), so there is nothing left to remove.
+                // Outside Android this page is also removed after popping to root, if it is still
+                // on the stack and not its root.
                 await Navigation.PopToRootAsync();
+                if (Navigation.NavigationStack.Contains(this) && Navigation.NavigationStack[0] != this)
+                    Navigation.RemovePage(this);
             }
             else if (Device.RuntimePlatform == "Android")
             {

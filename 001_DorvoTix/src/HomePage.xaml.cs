@@ -186,12 +186,13 @@ namespace DorvoTix
                         oldPage.SetLoginStatus();
                     }
 
-                    // Outside Android this page is also removed after popping to the root. On
-                    // Android only the pop is done.
+                    // Outside Android this page is also removed after popping to the root, if it
+                    // is still on the stack. On Android only the pop is done.
                     if (Device.RuntimePlatform != "Android")
                     {
                         await Navigation.PopToRootAsync();
-                        Navigation.RemovePage(this);
+                        if (Navigation.NavigationStack.Contains(this))
+                            Navigation.RemovePage(this);
                     }
                     else
                     {
@@ -596,7 +597,8 @@ namespace DorvoTix
             if (Device.RuntimePlatform != "Android")
             {
                 await Navigation.PopToRootAsync();
-                Navigation.RemovePage(this);
+                if (Navigation.NavigationStack.Contains(this))
+                    Navigation.RemovePage(this);
             }
             else
             {

@@ -417,13 +417,16 @@ namespace DorvoTix
         }
 
         /// <summary>
-        /// Returns to the root page; popping to root also takes this page off the stack.
+        /// Returns to the root page. On non-Android platforms this page is also removed from the
+        /// stack explicitly, if it is still on it.
         /// </summary>
         private async void toolRecent_Clicked(object sender, EventArgs e)
         {
             if (Device.RuntimePlatform != "Android")
             {
                 await Navigation.PopToRootAsync();
+                if (Navigation.NavigationStack.Contains(this))
+                    Navigation.RemovePage(this);
             }
             else {
                 await Navigation.PopToRootAsync();

@@ -316,10 +316,12 @@ namespace DorvoTix
                     if (m_HeadlineId > 0)
                     {
                         long xForFavorite = 0;
-                        // The reply is parsed into xForFavorite, but the toast below is shown
-                        // whatever the server returns.
+                        // The reply is the favourite's id; the toast is shown only when it was saved.
                         long.TryParse(await m_HMSysService.ApiSaveFavorite(m_HeadlineId, m_Token, AppConstants.AppSoulPushCourtName), out xForFavorite);
-                        DependencyService.Get<IMessage>().LongAlert("Marked as favorite");
+                        if (xForFavorite > 0)
+                        {
+                            DependencyService.Get<IMessage>().LongAlert("Marked as favorite");
+                        }
                     }
                     else
                     {

@@ -275,8 +275,8 @@ namespace Android.App
         OneShot = 0x40000000,
     }
 
-    /// <summary>An intent the system starts later for the app, e.g. when its notification is tapped (Send).</summary>
-    /// <summary>As on Android, asking again for the same request code and an equal intent (extras aside) gives
+    /// <summary>An intent the system starts later for the app, e.g. when its notification is tapped (Send).
+    /// As on Android, asking again for the same request code and an equal intent (extras aside) gives
     /// the pending intent made first, with its extras; a one-shot one is cancelled when sent, and a cancelled
     /// one starts nothing.</summary>
     public class PendingIntent
