@@ -199,7 +199,7 @@ namespace DorvoTix
             {
                 userName = m_HMSysService.GetLoggedInUserName();
                 paymentVerb = m_HMSysService.GetPaymentVerb(userName, AppConstants.YearlyPackageName, m_ReferralCoupon);
-                paymentURL = m_HMLawService.GetPayemntUrl(paymentVerb);
+                paymentURL = m_HMLawService.GetPaymentUrl(paymentVerb);
                 
                 // Both branches end with the payment page in this page's place on the stack.
                 // Android pops first, other platforms push and then remove.
@@ -225,7 +225,7 @@ namespace DorvoTix
 
             userName = m_HMSysService.GetLoggedInUserName();
             paymentVerb = m_HMSysService.GetPaymentVerb(userName, "DorvoTixMONTHLY", m_ReferralCoupon);
-            paymentURL = m_HMLawService.GetPayemntUrl(paymentVerb);
+            paymentURL = m_HMLawService.GetPaymentUrl(paymentVerb);
             Navigation.PushAsync(new PaymentPage(paymentURL, m_HMLawService, m_DocumentUrl));
         }
 

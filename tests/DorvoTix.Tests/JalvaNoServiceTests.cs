@@ -71,7 +71,7 @@ namespace DorvoTix.Tests
 
             Assert.Equal(TestHost.Address + "/JudgementMD.aspx?v=q", service.GetJudgmentUrl("q"));
             Assert.Equal(TestHost.Address + "/ViewdocMD.aspx?v=q", service.GetPdfUrl("q"));
-            Assert.Equal(TestHost.Address + "/API/transactionHandler.aspx?v=q", service.GetPayemntUrl("q"));
+            Assert.Equal(TestHost.Address + "/API/transactionHandler.aspx?v=q", service.GetPaymentUrl("q"));
         }
     }
 }

@@ -210,11 +210,11 @@ namespace DorvoTix.Services
         }
 
         /// <summary>
-        /// The GetPayemntUrl
+        /// The GetPaymentUrl
         /// </summary>
         /// <param name="verb">The verb<see cref="string"/></param>
         /// <returns>The <see cref="string"/></returns>
-        public string GetPayemntUrl(string verb)
+        public string GetPaymentUrl(string verb)
         {
             return PAYMENT_API_URL + verb;
         }
