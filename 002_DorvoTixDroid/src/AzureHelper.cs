@@ -21,10 +21,9 @@ namespace DorvoTix.Droid
             try
             {
                 NotificationHub hub = new NotificationHub(AppConstants.NotificationHubName, AppConstants.ListenConnectionString, Android.App.Application.Context);
-                string hubRegistrationId = token;
                 // The FCM token is used directly as the registration id, and the template body and
                 // tags decide which pushes this device receives.
-                var template = hub.RegisterTemplate(hubRegistrationId, "defaultTemplate", AppConstants.FCMTemplateBody, subscriptionTags);
+                var template = hub.RegisterTemplate(token, "defaultTemplate", AppConstants.FCMTemplateBody, subscriptionTags);
                 // Callers register off the main thread, where Android refuses a toast.
                 Device.BeginInvokeOnMainThread(() => Toast.MakeText(Android.App.Application.Context, "Registration Success", ToastLength.Short).Show());
             }

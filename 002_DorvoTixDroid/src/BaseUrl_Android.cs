@@ -22,17 +22,13 @@ namespace DorvoTix.Droid
 
         public string GetDownloadFolderPath()
         {
-            string path = "";
             // Public shared Downloads folder on external storage, not an app-private folder.
-            path = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
-            return path;
+            return Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
         }
         public string GetDocumentFolderPath()
         {
-            string path = "";
             // Public shared Documents folder, resolved the same way as Downloads.
-            path = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDocuments).AbsolutePath;
-            return path;
+            return Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDocuments).AbsolutePath;
         }
     }
 }

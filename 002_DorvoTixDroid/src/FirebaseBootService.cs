@@ -52,15 +52,15 @@ namespace DorvoTix.Droid
 
             // The action must match the branch in FirebaseIntentService.OnHandleIntent, otherwise
             // the intent is dropped with no notification.
-            Intent wi = new Intent("com.google.firebase.MESSAGING_EVENT");
+            Intent intent = new Intent("com.google.firebase.MESSAGING_EVENT");
             Bundle extras = new Bundle();
             extras.PutString("message", bodyText);
             extras.PutString("id", headlineId);
             extras.PutString("lfdocid", lfdocId);
             extras.PutString("title", notificationTitle);
-            wi.PutExtras(extras);
+            intent.PutExtras(extras);
             // Handing off to the IntentService moves the notification work onto its worker thread.
-            FirebaseIntentService.RunIntentInService(message, this, wi);
+            FirebaseIntentService.RunIntentInService(message, this, intent);
         }
     }
 
@@ -117,7 +117,6 @@ namespace DorvoTix.Droid
 
             try
             {
-                Context context = this.ApplicationContext;
                 string action = intent.Action;
                 // Action is dereferenced without a null check, so an intent with no action throws
                 // here, and the finally still releases the wake lock.
@@ -156,14 +155,14 @@ namespace DorvoTix.Droid
 
             var builder = new AndroidX.Core.App.NotificationCompat.Builder(this, AppConstants.NotificationChannelName)
                 .SetSmallIcon(Resource.Drawable.icon_white)
-                .SetLargeIcon(BitmapFactory.DecodeResource(this.Resources, 2131165382))
+                .SetLargeIcon(BitmapFactory.DecodeResource(this.Resources, Resource.Drawable.headlineicon))
                 .SetAutoCancel(true)
                 .SetShowWhen(true)
                 .SetContentTitle(notificationTitle)
                 .SetStyle(bigTextStyle);
             // Channels exist only from API 26 (O) onward; the builder already got the channel in
             // its constructor.
-            if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.O)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 builder.SetChannelId(AppConstants.NotificationChannelName);
             }
@@ -210,10 +209,10 @@ namespace DorvoTix.Droid
             // An empty title keeps the default heading.
             if (extras.ContainsKey("title"))
             {
-                string title1 = extras.GetString("title");
-                if (!string.IsNullOrEmpty(title1))
+                string title = extras.GetString("title");
+                if (!string.IsNullOrEmpty(title))
                 {
-                    notificationTitle = title1;
+                    notificationTitle = title;
                 }
             }
             SendLocalNotification(body, notificationTitle);

@@ -66,10 +66,10 @@ namespace DorvoTix.Droid
             }
             if (message.Data.ContainsKey("title"))
             {
-                string title1 = message.Data["title"];
-                if (!string.IsNullOrEmpty(title1))
+                string title = message.Data["title"];
+                if (!string.IsNullOrEmpty(title))
                 {
-                    notificationTitle = title1;
+                    notificationTitle = title;
                 }
             }
             // Logs the raw message text at debug level.
@@ -119,7 +119,7 @@ namespace DorvoTix.Droid
             // The large icon set here is overwritten below by the court-specific icon.
             var builder = new AndroidX.Core.App.NotificationCompat.Builder(this, AppConstants.NotificationChannelName)
                 .SetSmallIcon(Resource.Drawable.icon_white)
-                .SetLargeIcon(BitmapFactory.DecodeResource(this.Resources, 2131165385))
+                .SetLargeIcon(BitmapFactory.DecodeResource(this.Resources, Resource.Drawable.headlineiconhc))
                 .SetAutoCancel(true)
                 .SetShowWhen(true)
                 .SetContentTitle(notificationTitle)
@@ -140,14 +140,14 @@ namespace DorvoTix.Droid
             }
             else if (AppConstants.AppSoulPushCourtName == "SUPREME")
             {
-                builder.SetLargeIcon(BitmapFactory.DecodeResource(this.Resources, 2131165382));
+                builder.SetLargeIcon(BitmapFactory.DecodeResource(this.Resources, Resource.Drawable.headlineicon));
             }
             else
             {
-                builder.SetLargeIcon(BitmapFactory.DecodeResource(this.Resources, 2131165385));
+                builder.SetLargeIcon(BitmapFactory.DecodeResource(this.Resources, Resource.Drawable.headlineiconhc));
 
             }
-            if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.O)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 builder.SetChannelId(AppConstants.NotificationChannelName);
             }

@@ -23,7 +23,7 @@ namespace DorvoTix.Droid
         void CreateNotificationChannel()
         {
             // Android 8 and later drop notifications posted to a channel that does not exist.
-            if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.O)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 var channel = new NotificationChannel(AppConstants.NotificationChannelName, AppConstants.AppDisplayName, NotificationImportance.Default);
                 NotificationManager.FromContext(this).CreateNotificationChannel(channel);

@@ -28,8 +28,7 @@ namespace DorvoTix.Droid
                 if (launchIntent != null)
                 {
 
-                    var indexOf = stringUri.IndexOf("whatsapp");
-                    if (indexOf >= 0)
+                    if (stringUri.IndexOf("whatsapp") >= 0)
                     {
                         launchIntent.SetType("text/plain");
                         // The extra key and action are the literal strings, not the
