@@ -99,9 +99,7 @@ namespace DorvoTix
         /// </summary>
         public async void  GetServiceProviderName()
         {
-            string sp = "";
-            sp  = await m_HMSysService.ApiGetServiceProviderName(m_ServiceProvider);
-            lblDealerName.Text = sp;
+            lblDealerName.Text = await m_HMSysService.ApiGetServiceProviderName(m_ServiceProvider);
         }
 
         async void btnSave_Clicked(object sender, EventArgs e)
