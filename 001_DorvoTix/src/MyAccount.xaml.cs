@@ -58,7 +58,7 @@ namespace DorvoTix
                     // until the ledger reply arrives.
                     IsFetching = true;
                     int pageSize = 20;
-                    var id = (HeadlinesItems.Count / pageSize)-0;
+                    var pageNo = (HeadlinesItems.Count / pageSize)-0;
                     m_HitContent = await m_HMSysService.ApiFetchUserWalletLedger();
 
                     SetUIBusy(false);
@@ -66,12 +66,12 @@ namespace DorvoTix
                     // The service signals failure with the sentinel replies "ERRORNET" for no
                     // connection and "ERROR" for a server failure. Anything else is treated as
                     // ledger data.
-                    if(m_HitContent.ToString().Equals("ERRORNET"))
+                    if(m_HitContent.Equals("ERRORNET"))
                     {
                         await DisplayAlert("Activator", "No Internet", "OK");
                         return null;
                     }
-                    if (m_HitContent.ToString().Equals("ERROR"))
+                    if (m_HitContent.Equals("ERROR"))
                     {
                         await DisplayAlert("Activator", "Server is busy. Please try again.", "OK");
                         return null;
@@ -223,12 +223,12 @@ namespace DorvoTix
 
             SetUIBusy(false);
             IsFetching = false;
-            if (m_HitContent.ToString().Equals("ERRORNET"))
+            if (m_HitContent.Equals("ERRORNET"))
             {
                 await DisplayAlert("JalvaNo", "No Internet", "OK");
                 return;
             }
-            if (m_HitContent.ToString().Equals("ERROR"))
+            if (m_HitContent.Equals("ERROR"))
             {
                 await DisplayAlert("JalvaNo", "Server is busy. Please try again.", "OK");
                 return;
@@ -300,11 +300,11 @@ namespace DorvoTix
                             // the darker blue.
                             if (currentRow % 2 != 0)
                             {
-                                rowColourBack = (Color)ColorConverters.FromHex("#DDE8F9");
+                                rowColourBack = ColorConverters.FromHex("#DDE8F9");
                             }
                             else
                             {
-                                rowColourBack = (Color)ColorConverters.FromHex("#F3F7FD");
+                                rowColourBack = ColorConverters.FromHex("#F3F7FD");
                             }
 
                             bool shareVisibility = true;
