@@ -118,14 +118,12 @@ namespace DorvoTix
         //---------------------------------------------------------------------
         private async Task<bool> GetTempRegistrationId()
         {
-            string apiResult = "";
-
-            apiResult = await m_HMSysService.ApiGetTempRegId();  // get temperory reg id
-            if (apiResult.ToString().Equals("ERRORNET"))
+            string apiResult = await m_HMSysService.ApiGetTempRegId();  // get temperory reg id
+            if (apiResult.Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet" , "OK");
             }
-            else if (apiResult.ToString().Equals("ERROR"))
+            else if (apiResult.Equals("ERROR"))
             {
                 await DisplayAlert("Headlines", "Server is busy. Please try again." , "OK");
             }
@@ -212,11 +210,11 @@ namespace DorvoTix
                 country = txtCountry.Text.Trim();
             }
             apiResult = await m_HMSysService.ApiUpdateTempRegId(m_TempRegId,  txtEmail.Text, "",txtFullName.Text, "NA",m_MobileNum,m_CountryCode,0,txtFullName.Text, "NA", "NA", "NA",state,"NA",country);  // Update in TempRegistration table; the server makes the verification code
-            if (apiResult.ToString().Equals("ERRORNET"))
+            if (apiResult.Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet", "OK");
             }
-            else if (apiResult.ToString().Equals("ERROR"))
+            else if (apiResult.Equals("ERROR"))
             {
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
             }
@@ -250,14 +248,12 @@ namespace DorvoTix
         //-------------------------------------------------------------------
         private async void ResendOtp()
         {
-            string apiResult = "";
-
-            apiResult = await m_HMSysService.ApiResendOtp(m_TempRegId, m_MobileNum, m_CountryCode);
-            if (apiResult.ToString().Equals("ERRORNET"))
+            string apiResult = await m_HMSysService.ApiResendOtp(m_TempRegId, m_MobileNum, m_CountryCode);
+            if (apiResult.Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet", "OK");
             }
-            else if (apiResult.ToString().Equals("ERROR"))
+            else if (apiResult.Equals("ERROR"))
             {
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
             }
@@ -293,12 +289,12 @@ namespace DorvoTix
             imgWaitOtp.IsVisible = true;
             apiResult = await m_HMSysService.ApiVerifyOtp(m_TempRegId, txtOtp.Text);
 
-            if (apiResult.ToString().Equals("ERRORNET"))
+            if (apiResult.Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return;
             }
-            else if (apiResult.ToString().Equals("ERROR"))
+            else if (apiResult.Equals("ERROR"))
             {
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                 return;
@@ -346,11 +342,11 @@ namespace DorvoTix
             apiResult = await m_HMSysService.ApiRegisterNewUser(m_TempRegId,txtOtp.Text);
             SetUIBusy(false);
 
-            if (apiResult.ToString().Equals("ERRORNET"))
+            if (apiResult.Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet", "OK");
             }
-            else if (apiResult.ToString().Equals("ERROR"))
+            else if (apiResult.Equals("ERROR"))
             {
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
             }
@@ -472,13 +468,13 @@ namespace DorvoTix
             string packageName = "";
             activityInd.IsVisible = true; activityInd.IsRunning = true;
             apiResult = await m_HMSysService.ApiFetchPackageDetails();
-            if (apiResult.ToString().Equals("ERRORNET"))
+            if (apiResult.Equals("ERRORNET"))
             {
                 activityInd.IsVisible = false; activityInd.IsRunning = false;
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return false;
             }
-            else if (apiResult.ToString().Equals("ERROR"))
+            else if (apiResult.Equals("ERROR"))
             {
                 activityInd.IsVisible = false; activityInd.IsRunning = false;
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
