@@ -140,14 +140,14 @@ namespace DorvoTix
             strResult = await m_HMSysService.ApiFetchPackageDetails();
             // The service reports failure with the sentinels "ERRORNET" and "ERROR". They are
             // checked before parsing so they are never read as pack records.
-            if (strResult.ToString().Equals("ERRORNET"))
+            if (strResult.Equals("ERRORNET"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return false;
             }
-            if (strResult.ToString().Equals("ERROR"))
+            if (strResult.Equals("ERROR"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
@@ -197,14 +197,14 @@ namespace DorvoTix
             activityInd.IsVisible = true;
             activityInd.IsRunning = true;
             strResult = await m_HMSysService.ApiFetchPackageDetails();
-            if (strResult.ToString().Equals("ERRORNET"))
+            if (strResult.Equals("ERRORNET"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return false;
             }
-            if (strResult.ToString().Equals("ERROR"))
+            if (strResult.Equals("ERROR"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
@@ -371,12 +371,12 @@ namespace DorvoTix
             if (!string.IsNullOrWhiteSpace(txtEmail.Text))
             {
                 imgWait.IsVisible = true;
-                string x = await m_HMSysService.ApiValidUser(txtEmail.Text);
+                string validUserStatus = await m_HMSysService.ApiValidUser(txtEmail.Text);
                 imgWait.IsVisible = false;
                 lblInfo.IsVisible = true;
                 // Any reply other than "TRUE", including the error sentinels, is shown as "not
                 // registered".
-                if (x == "TRUE")
+                if (validUserStatus == "TRUE")
                 {
                     lblInfo.TextColor = Color.DeepSkyBlue;
                     lblInfo.Text = "Welcome existing JalvaNo user. Please enter the password below or use Forgot Password option to re-generate password.";
@@ -508,10 +508,10 @@ namespace DorvoTix
                 // an unknown address.
                 if (await m_HMSysService.ApiValidUser(txtEmail.Text) == "TRUE")
                 {
-                    string x = await m_HMSysService.ApiResetPassword(txtEmail.Text);
+                    string resetStatus = await m_HMSysService.ApiResetPassword(txtEmail.Text);
                     // The busy state is cleared on both branches before any message is shown.
                     SetUIBusy(false);
-                    if (x == "TRUE")
+                    if (resetStatus == "TRUE")
                     {
                         DependencyService.Get<IMessage>().ShortAlert("New password sent on SMS/Email");
                     }
