@@ -129,10 +129,10 @@ namespace DorvoTix
             //Populate from data model        
             m_PackDetails = packDetails;
 
-            var paksAllowed = new List<HtmlWebViewSource> { new HtmlWebViewSource(), new HtmlWebViewSource() };
+            var packsAllowed = new List<HtmlWebViewSource> { new HtmlWebViewSource(), new HtmlWebViewSource() };
 
             //Slot1
-            paksAllowed[0].Html = m_PackDetails[0].Description;
+            packsAllowed[0].Html = m_PackDetails[0].Description;
 
             hmPack1.Source = (WebViewSource)m_HMLawService.GetPackageUrl();
 
@@ -166,10 +166,10 @@ namespace DorvoTix
             // Carried through to the payment page.
             m_DocumentUrl = jURL;
 
-            var paksAllowed = new List<HtmlWebViewSource> { new HtmlWebViewSource(), new HtmlWebViewSource() };
+            var packsAllowed = new List<HtmlWebViewSource> { new HtmlWebViewSource(), new HtmlWebViewSource() };
 
             //Slot1
-            paksAllowed[0].Html = m_PackDetails[0].Description;
+            packsAllowed[0].Html = m_PackDetails[0].Description;
 
             hmPack1.Source = (WebViewSource)m_HMLawService.GetPackageUrl();
 
