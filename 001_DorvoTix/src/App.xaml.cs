@@ -51,11 +51,11 @@ namespace DorvoTix
                 headlinesMainPage = new Headlines(Xamarin.Forms.Application.Current.Properties["SelectedCourt"].ToString());
                 if (Device.RuntimePlatform == Device.UWP)
                 {
-                    MainPage = new NavigationPage(headlinesMainPage as ContentPage) { BarBackgroundColor = AppConstants.BorderOutlineColor };
+                    MainPage = new NavigationPage(headlinesMainPage) { BarBackgroundColor = AppConstants.BorderOutlineColor };
                 }
                 else
                 {
-                    MainPage = new NavigationPage(headlinesMainPage as ContentPage) { BarBackgroundColor = AppConstants.TitleBarBackgroundColor };
+                    MainPage = new NavigationPage(headlinesMainPage) { BarBackgroundColor = AppConstants.TitleBarBackgroundColor };
                 }
             }
             else
@@ -63,11 +63,11 @@ namespace DorvoTix
                 headlinesMainPage = new Headlines("");
                 if (Device.RuntimePlatform == Device.UWP)
                 {
-                    MainPage = new NavigationPage(headlinesMainPage as ContentPage) { BarBackgroundColor = AppConstants.BorderOutlineColor };
+                    MainPage = new NavigationPage(headlinesMainPage) { BarBackgroundColor = AppConstants.BorderOutlineColor };
                 }
                 else
                 {
-                    MainPage = new NavigationPage(headlinesMainPage as ContentPage) { BarBackgroundColor = AppConstants.TitleBarBackgroundColor };
+                    MainPage = new NavigationPage(headlinesMainPage) { BarBackgroundColor = AppConstants.TitleBarBackgroundColor };
                 }
             }
 		}
