@@ -178,7 +178,7 @@ namespace DorvoTix
                     // The service signals failure with sentinel strings instead of exceptions;
                     // these two checks must run before parsing, or the sentinel would be parsed as
                     // headline records.
-                    if (m_HitContent.ToString().Equals("ERRORNET"))
+                    if (m_HitContent.Equals("ERRORNET"))
                     {
                         await DisplayAlert("Headlines", "No Internet", "OK");
                         // Returning null from OnLoadMore adds nothing to the collection; the alert
@@ -186,7 +186,7 @@ namespace DorvoTix
                         return null;
                     }
 
-                    if (m_HitContent.ToString().Equals("ERROR"))
+                    if (m_HitContent.Equals("ERROR"))
                     {
                         await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                         return null;
@@ -359,13 +359,13 @@ namespace DorvoTix
             SetUIBusy(false);
             IsFetching = false;
 
-            if (m_HitContent.ToString().Equals("ERRORNET"))
+            if (m_HitContent.Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return;
             }
 
-            if (m_HitContent.ToString().Equals("ERROR"))
+            if (m_HitContent.Equals("ERROR"))
             {
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                 return;
@@ -485,13 +485,13 @@ namespace DorvoTix
             SetUIBusy(false);
             IsFetching = false;
 
-            if (m_HitContent.ToString().Equals("ERRORNET"))
+            if (m_HitContent.Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return;
             }
 
-            if (m_HitContent.ToString().Equals("ERROR"))
+            if (m_HitContent.Equals("ERROR"))
             {
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                 return;
@@ -521,13 +521,13 @@ namespace DorvoTix
             SetUIBusy(false);
             IsFetching = false;
 
-            if (m_HitContent.ToString().Equals("ERRORNET"))
+            if (m_HitContent.Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return;
             }
 
-            if (m_HitContent.ToString().Equals("ERROR"))
+            if (m_HitContent.Equals("ERROR"))
             {
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                 return;
@@ -793,14 +793,14 @@ namespace DorvoTix
             activityInd.IsVisible = true;
             activityInd.IsRunning = true;
             lStrRslt = await m_HMSysService.ApiFetchPackageDetails();
-            if (lStrRslt.ToString().Equals("ERRORNET")) //No internet
+            if (lStrRslt.Equals("ERRORNET")) //No internet
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return false;
             }
-            else if (lStrRslt.ToString().Equals("ERROR")) //Server Issue
+            else if (lStrRslt.Equals("ERROR")) //Server Issue
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
@@ -828,7 +828,7 @@ namespace DorvoTix
                         // A non-numeric id leaves the pack id at 0 with no error, the same id the
                         // "Unknown" placeholder uses.
                         long.TryParse(lArrRow[0], out lLngPackId);
-                        lStrPackName = lArrRow[1].ToString();
+                        lStrPackName = lArrRow[1];
                         double lDblPackSize = 0.0;
                         // The size field is optional; a missing or unparsable size stays 0.0. For
                         // example "12-END_FIELD-Basic-END_FIELD-3.5" gives id 12, name "Basic" and
@@ -865,14 +865,14 @@ namespace DorvoTix
             activityInd.IsVisible = true;
             activityInd.IsRunning = true;
             lStrRslt = await m_HMSysService.ApiFetchPackageDetails();
-            if (lStrRslt.ToString().Equals("ERRORNET")) //No internet
+            if (lStrRslt.Equals("ERRORNET")) //No internet
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return false;
             }
-            else if (lStrRslt.ToString().Equals("ERROR")) //Server Issue
+            else if (lStrRslt.Equals("ERROR")) //Server Issue
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
@@ -888,7 +888,7 @@ namespace DorvoTix
                     if (lArrRow.Length == 2)
                     {
                         long.TryParse(lArrRow[0], out lLngPackId);
-                        lStrPackName = lArrRow[1].ToString();
+                        lStrPackName = lArrRow[1];
                         m_PackDetails.Add(new Pack(lLngPackId, lStrPackName));
                     }
                     else
@@ -1627,7 +1627,7 @@ namespace DorvoTix
                             long lfDocId = Convert.ToInt64(stringSeq[1]);
 
 
-                            Xamarin.Forms.Color color = (Xamarin.Forms.Color)ColorConverters.FromHex(fieldList[3].Trim());
+                            Xamarin.Forms.Color color = ColorConverters.FromHex(fieldList[3].Trim());
 
 
                             bool shareVisible = Convert.ToBoolean(fieldList[4].Trim());
@@ -1694,10 +1694,10 @@ namespace DorvoTix
                                 // including short ones, so a short record shifts the pattern.
                                 if((i%2)!=0)
                                 {
-                                    color = (Xamarin.Forms.Color)ColorConverters.FromHex("#DDE8F9");
+                                    color = ColorConverters.FromHex("#DDE8F9");
                                 }else
                                 {
-                                    color = (Xamarin.Forms.Color)ColorConverters.FromHex("#F3F7FD");
+                                    color = ColorConverters.FromHex("#F3F7FD");
                                 }
 
                             }

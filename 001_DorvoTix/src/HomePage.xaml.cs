@@ -507,7 +507,7 @@ namespace DorvoTix
             // and "ERROR" are the only replies treated as errors, and anything else is parsed as
             // data.
             strJsonData = await m_HMSysService.ApiFetchPackageDetails();
-            if (strJsonData.ToString().Equals("ERRORNET"))
+            if (strJsonData.Equals("ERRORNET"))
             {
                 // The spinner must be hidden on every early return, otherwise it keeps running
                 // after the alert is dismissed.
@@ -516,7 +516,7 @@ namespace DorvoTix
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return false;
             }
-            if (strJsonData.ToString().Equals("ERROR"))
+            if (strJsonData.Equals("ERROR"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
