@@ -682,7 +682,7 @@ namespace DorvoTix
             {
                 DisplayFullText(docId);
             }
-            else if (docId == -501 || docId == -502 || docId == -503)
+            else if (docId == AppConstants.CONTENT_BAREACT || docId == AppConstants.CONTENT_ARTICLE || docId == AppConstants.CONTENT_ADVT)
             {
                 ApiShowDocument(m_DocumentUrl);
             }
