@@ -345,8 +345,8 @@ namespace DorvoTix
             {
                 if (await DisplayAlert("Update", msg, "Update Now", "Later"))
                 {
-                    var lt = DependencyService.Get<Services.IOpenAppService>();
-                    lt.LaunchPlayStore(updateUrl);
+                    var appOpen = DependencyService.Get<Services.IOpenAppService>();
+                    appOpen.LaunchPlayStore(updateUrl);
                 }
             }
         }
@@ -578,22 +578,22 @@ namespace DorvoTix
                 int docId = 0;
                 // A well-formed record is a header and a body split by "-END_FIELD-"; the header
                 // is colon-separated as id:matches:docId.
-                string[] res = result[i].Split(new string[] { "-END_FIELD-" }, StringSplitOptions.RemoveEmptyEntries);
-                if (res.Length == 2)
+                string[] recordParts = result[i].Split(new string[] { "-END_FIELD-" }, StringSplitOptions.RemoveEmptyEntries);
+                if (recordParts.Length == 2)
                 {
-                    string[] r1 = res[0].Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
-                    // r1[1] and r1[2] are indexed without a length check, so a header with fewer
+                    string[] headerParts = recordParts[0].Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                    // headerParts[1] and headerParts[2] are indexed without a length check, so a header with fewer
                     // than three colon-separated parts throws here.
-                    int.TryParse(r1[1].Trim(), out matches);
-                    int.TryParse(r1[2].Trim(), out docId);
+                    int.TryParse(headerParts[1].Trim(), out matches);
+                    int.TryParse(headerParts[2].Trim(), out docId);
                     //------------------------------
-                    this.m_HeadNotes.Add(new Headnote(r1[0], res[1], docId, matches));
+                    this.m_HeadNotes.Add(new Headnote(headerParts[0], recordParts[1], docId, matches));
                     //------------------------------
                 }
                 else
                 {
                     //------------------------------
-                    this.m_HeadNotes.Add(new Headnote("0", res[0], 0, 0));
+                    this.m_HeadNotes.Add(new Headnote("0", recordParts[0], 0, 0));
                     //------------------------------
                     this.m_Matches = 1;
                 }
@@ -1788,7 +1788,7 @@ namespace DorvoTix
 					VerticalOptions = LayoutOptions.FillAndExpand
 				};
 
-				Label lbl1 = new Label()
+				Label lblDate = new Label()
 				{
 					TextType = TextType.Html,
 					TextColor = Xamarin.Forms.Color.Black,
@@ -1797,11 +1797,11 @@ namespace DorvoTix
 					Padding = new Thickness(5),
 				};
 
-				lbl1.SetBinding(Label.TextProperty, new Binding("PublishDate"));
-				lbl1.SetBinding(Label.FontSizeProperty, new Binding("SizeOfFont"));
-				lbl1.LineBreakMode = LineBreakMode.WordWrap;
+				lblDate.SetBinding(Label.TextProperty, new Binding("PublishDate"));
+				lblDate.SetBinding(Label.FontSizeProperty, new Binding("SizeOfFont"));
+				lblDate.LineBreakMode = LineBreakMode.WordWrap;
 
-				Label lbl2 = new Label()
+				Label lblDecidedOn = new Label()
 				{
 					TextType = TextType.Html,
 					TextColor = Xamarin.Forms.Color.Black,
@@ -1810,16 +1810,16 @@ namespace DorvoTix
 					Padding = new Thickness(5),
 				};
 
-				lbl2.SetBinding(Label.TextProperty, new Binding("DODText"));
-				lbl2.SetBinding(Label.IsVisibleProperty, new Binding("DODTextVisible"));
-				lbl2.SetBinding(Label.FontSizeProperty, new Binding("SizeOfFont"));
-				lbl2.LineBreakMode = LineBreakMode.WordWrap;
+				lblDecidedOn.SetBinding(Label.TextProperty, new Binding("DODText"));
+				lblDecidedOn.SetBinding(Label.IsVisibleProperty, new Binding("DODTextVisible"));
+				lblDecidedOn.SetBinding(Label.FontSizeProperty, new Binding("SizeOfFont"));
+				lblDecidedOn.LineBreakMode = LineBreakMode.WordWrap;
 
-				stackLayoutHeader.Children.Add(lbl1);
-				stackLayoutHeader.Children.Add(lbl2);
+				stackLayoutHeader.Children.Add(lblDate);
+				stackLayoutHeader.Children.Add(lblDecidedOn);
 				stackLayoutMain.Children.Add(stackLayoutHeader);
 
-				Label lbl3 = new Label()
+				Label lblHeadnote = new Label()
 				{
 					TextType = TextType.Html,
 					TextColor = Xamarin.Forms.Color.Black,
@@ -1828,13 +1828,13 @@ namespace DorvoTix
 
 				// The headline id is carried in ClassId so the tapped view can be matched back to
 				// its item.
-				lbl3.SetBinding(Label.ClassIdProperty, new Binding("HeadlineId"));
-				lbl3.SetBinding(Label.TextProperty, new Binding("HeadnoteText"));
-				lbl3.SetBinding(Label.FontSizeProperty, new Binding("SizeOfFont"));
+				lblHeadnote.SetBinding(Label.ClassIdProperty, new Binding("HeadlineId"));
+				lblHeadnote.SetBinding(Label.TextProperty, new Binding("HeadnoteText"));
+				lblHeadnote.SetBinding(Label.FontSizeProperty, new Binding("SizeOfFont"));
 
-				lbl3.LineBreakMode = LineBreakMode.WordWrap;
+				lblHeadnote.LineBreakMode = LineBreakMode.WordWrap;
 
-				stackLayoutMain.Children.Add(lbl3);
+				stackLayoutMain.Children.Add(lblHeadnote);
 
 				Grid footerCmd = new Grid()
 				{
@@ -1877,22 +1877,22 @@ namespace DorvoTix
 
 				footerCmd.Children.Add(imageButton, 0, 0);
 
-				Label lbl4 = new Label()
+				Label lblShare = new Label()
 				{
 					Text = "Share",
 				};
 
-				lbl4.SetBinding(Label.FontSizeProperty, new Binding("SizeOfFont"));
+				lblShare.SetBinding(Label.FontSizeProperty, new Binding("SizeOfFont"));
 
-				lbl4.SetBinding(Label.ClassIdProperty, new Binding("HeadlineId"));
-				lbl4.SetBinding(Label.IsVisibleProperty, new Binding("ShareVisible"));
+				lblShare.SetBinding(Label.ClassIdProperty, new Binding("HeadlineId"));
+				lblShare.SetBinding(Label.IsVisibleProperty, new Binding("ShareVisible"));
 
 				TapGestureRecognizer tapGestureRecognizerShare = new TapGestureRecognizer();
 				tapGestureRecognizerShare.Tapped += root.TapGestureRecognizerShare_Tapped;
-				lbl4.GestureRecognizers.Add(tapGestureRecognizerShare);
+				lblShare.GestureRecognizers.Add(tapGestureRecognizerShare);
 
-				lbl4.HeightRequest = 24;
-				footerCmd.Children.Add(lbl4, 1, 0);
+				lblShare.HeightRequest = 24;
+				footerCmd.Children.Add(lblShare, 1, 0);
 
 				ImageButton imageButtonFavorites = new ImageButton()
 				{
