@@ -528,24 +528,24 @@ namespace DorvoTix
             // "\n" endings the whole body becomes a single record. An empty body gives no records,
             // so nothing is added and true is still returned.
             m_PackDetails.Clear();
-            string[] value = strJsonData.Split(separator, StringSplitOptions.RemoveEmptyEntries);
-            foreach (string tt in value)
+            string[] records = strJsonData.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+            foreach (string record in records)
             {
-                string[] value1 = tt.Split(separator1, StringSplitOptions.RemoveEmptyEntries);
+                string[] fields = record.Split(separator1, StringSplitOptions.RemoveEmptyEntries);
 
                 // A record needs at least three fields: id, name and cost, in that order. Any
                 // fields after the third are ignored. For example
                 // "12-END_FIELD-Annual-END_FIELD-499.5" gives Pack(12, "Annual", 499.5).
-                if (value1.Length >= 3)
+                if (fields.Length >= 3)
                 {
                     // TryParse writes 0 to its out value when parsing fails, so a bad id or cost
                     // becomes 0 rather than throwing. Because the result is always overwritten, no
                     // value carries over from the previous record.
-                    long.TryParse(value1[0], out lPackId);
+                    long.TryParse(fields[0], out lPackId);
 
-                    strPackName = value1[1];
+                    strPackName = fields[1];
 
-                    double.TryParse(value1[2], out dCost);
+                    double.TryParse(fields[2], out dCost);
 
                     m_PackDetails.Add(new Pack(lPackId, strPackName, dCost));
                 }
