@@ -82,9 +82,7 @@ namespace DorvoTix
         private async void SendRegistrationToAzureServer()
         {
             string[] subsTags;
-            string tagExp = "";
-
-            tagExp = GetTagExpression();
+            string tagExp = GetTagExpression();
 
             // When every category is on, or every category is off, the expression is TAG_GENERAL
             // alone, and it is registered like any other choice so it replaces the one before.
