@@ -1601,7 +1601,7 @@ namespace DorvoTix
                     string[] arrayResultList = hitResult.Split(stringSeparators, StringSplitOptions.RemoveEmptyEntries);
 
                     // The collection is cleared on every call, so it holds only the most recently
-                    // parsed page. CanLoadMoreHeadlines relies on that when it checks for exactly
+                    // parsed page. OnCanLoadMore relies on that when it checks for exactly
                     // 20.
                     m_HeadNotes.Clear();
 
