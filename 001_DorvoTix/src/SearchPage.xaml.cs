@@ -150,9 +150,9 @@ namespace DorvoTix
             // -----------------
             // Screen Appearance
             // ------------------
-            DarkColor = (Xamarin.Forms.Color)AppConstants.TitleBarBackgroundColor;
+            DarkColor = AppConstants.TitleBarBackgroundColor;
             LightColor = Color.White;
-            OutlineColor = (Xamarin.Forms.Color)AppConstants.BorderOutlineColor;
+            OutlineColor = AppConstants.BorderOutlineColor;
             LabelTextColor = Color.Black;
             // These values overwrite the colours set before InitializeComponent, using the app's
             // title bar colour.
@@ -383,7 +383,7 @@ namespace DorvoTix
             string queryText = "";
             string fieldName = "";
             string verb = "";
-            string court = "";
+            string fieldClause = "";
 
             string tmp_court = "";
             string tmp_subject = "";
@@ -419,30 +419,30 @@ namespace DorvoTix
                 {
                     fieldName = queryFields.ElementAt(i - 1).Key;
                     queryText = queryFields.ElementAt(i - 1).Value;
-                    court = "";
+                    fieldClause = "";
                     if (fieldName == "txtHeadnote" || fieldName == "txtJudgement" || fieldName == "txtCourt")
                     {
                         if (fieldName == "txtHeadnote")
                         {
-                            court = Tokenize(queryText, fieldList[fieldName]);
+                            fieldClause = Tokenize(queryText, fieldList[fieldName]);
                         }
                         else if (fieldName == "txtCourt")
                         {
-                            court = "$apos$" + queryText + "$apos$";
-                            court = "(" + court + "):" + fieldList[fieldName];
+                            fieldClause = "$apos$" + queryText + "$apos$";
+                            fieldClause = "(" + fieldClause + "):" + fieldList[fieldName];
                         }
                     }
                     else
                     {
-                        court = Tokenize(queryText, fieldList[fieldName]);
+                        fieldClause = Tokenize(queryText, fieldList[fieldName]);
                     }
                     if (i == queryFields.Count)
                     {
-                        cplQuery += court;
+                        cplQuery += fieldClause;
                     }
                     else
                     {
-                        cplQuery = cplQuery + court + " AND ";
+                        cplQuery = cplQuery + fieldClause + " AND ";
                     }
                 }
             }
@@ -555,7 +555,7 @@ namespace DorvoTix
         /// </summary>
         string MakeCourtQuery()
         {
-            string verb = "";
+            string courtQuery = "";
             string court = "";
             if (CourtFilterApplied)
                 {
@@ -568,10 +568,10 @@ namespace DorvoTix
                         court += "'Supreme Court' ";
                     }
 
-                    verb = " (" + court + "):Court";
+                    courtQuery = " (" + court + "):Court";
                 }
 
-            return verb;
+            return courtQuery;
         }
 
         async void GetFilteredRecordCount()
@@ -590,7 +590,7 @@ namespace DorvoTix
 
             // The service signals failures with the strings "ERRORNET" and "ERROR" instead of a
             // count. The label is cleared so no stale count stays visible.
-            if (apiResult.ToString().Equals("ERRORNET"))
+            if (apiResult.Equals("ERRORNET"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
@@ -598,7 +598,7 @@ namespace DorvoTix
                 return;
             }
 
-            if (apiResult.ToString().Equals("ERROR"))
+            if (apiResult.Equals("ERROR"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
@@ -631,7 +631,7 @@ namespace DorvoTix
         private string Tokenize(string query, string fieldName)
         {
             string queryString = "";
-            string[] arraySeprator = { " " };
+            string[] arraySeparator = { " " };
 
             // Only upper-case AND/OR/NOT surrounded by spaces are rewritten here. Standalone
             // "AND"/"OR" tokens at the start or end are dropped by the check in the loop. NOT is
@@ -641,7 +641,7 @@ namespace DorvoTix
             query = query.Replace(" NOT ", " 'NOT' ");
 
             // RemoveEmptyEntries collapses runs of spaces, so "a   b" yields two words.
-            string[] queryArray = query.Split(arraySeprator, StringSplitOptions.RemoveEmptyEntries);
+            string[] queryArray = query.Split(arraySeparator, StringSplitOptions.RemoveEmptyEntries);
 
             for (int i = 0; i < queryArray.Length; i++)
             {
@@ -676,7 +676,7 @@ namespace DorvoTix
 
             // "ERRORNET" means no connection and "ERROR" means a server failure. Both stop before
             // any history is saved or navigation happens.
-            if (apiResult.ToString().Equals("ERRORNET"))
+            if (apiResult.Equals("ERRORNET"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
@@ -684,7 +684,7 @@ namespace DorvoTix
                 return;
             }
 
-            if (apiResult.ToString().Equals("ERROR"))
+            if (apiResult.Equals("ERROR"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
@@ -734,7 +734,7 @@ namespace DorvoTix
         /// </summary>
         async Task SaveAppQueryHistory()
         {
-            QueryText lastQuery = new QueryText();
+            QueryText queryComparer = new QueryText();
             bool queryPersisted = false;
             // Day and month are not zero-padded and are followed by the short time pattern of the
             // current culture, so the details read like "5/3/<year> <short time>".
@@ -757,7 +757,7 @@ namespace DorvoTix
             {
                 // A repeat is detected only against the most recent entry. An identical search
                 // made earlier in the history is added again.
-                queryPersisted = !lastQuery.Equals(queryText, m_QueryHistory.Last());
+                queryPersisted = !queryComparer.Equals(queryText, m_QueryHistory.Last());
 
                 if (queryPersisted)
                 {
@@ -779,7 +779,7 @@ namespace DorvoTix
                 {
                     // Below the cap the new record is appended to the stored string, which must
                     // stay in step with m_QueryHistory for the next load to match.
-                    queryPersisted = !lastQuery.Equals(queryText, m_QueryHistory.Last());
+                    queryPersisted = !queryComparer.Equals(queryText, m_QueryHistory.Last());
                     if (queryPersisted)
                     {
                         // Add on last position 
