@@ -103,14 +103,14 @@ namespace DorvoTix
             activityInd.IsVisible = true;
             activityInd.IsRunning = true;            
             rsp = await m_HMSysService.ApiFetchPackageDetails();
-            if (rsp.ToString().Equals("ERRORNET"))
+            if (rsp.Equals("ERRORNET"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return false;
             }
-            else if (rsp.ToString().Equals("ERROR"))
+            else if (rsp.Equals("ERROR"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
@@ -157,14 +157,14 @@ namespace DorvoTix
             activityInd.IsVisible = true;
             activityInd.IsRunning = true;
             rsp = await m_HMSysService.ApiFetchPackageDetails();
-            if (rsp.ToString().Equals("ERRORNET"))
+            if (rsp.Equals("ERRORNET"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return false;
             }
-            else if (rsp.ToString().Equals("ERROR"))
+            else if (rsp.Equals("ERROR"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
@@ -300,14 +300,14 @@ namespace DorvoTix
         private string Tokenize(string query, string fieldName)
         {
 
-            string[] stopwords = { " " };
+            string[] separator = { " " };
             string retVal = "";
             // These replacements only match operators with spaces on both sides. A bare AND or OR
             // at the start or end is dropped by the word check below instead.
             query = query.Replace(" AND ", " ");
             query = query.Replace(" OR ", " ");
             query = query.Replace(" NOT ", " 'NOT' ");
-            var words = query.Split(stopwords, StringSplitOptions.RemoveEmptyEntries);
+            var words = query.Split(separator, StringSplitOptions.RemoveEmptyEntries);
 
             for (int i = 0; i < words.Length; i++)
             {
@@ -342,14 +342,14 @@ namespace DorvoTix
             activityInd.IsRunning = true;
              
             string responseTxt = await m_HMLawService.GetApiResult(ApiServiceName.Search, verb);
-            if (responseTxt.ToString().Equals("ERRORNET"))
+            if (responseTxt.Equals("ERRORNET"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return;
             }
-            else if (responseTxt.ToString().Equals("ERROR"))
+            else if (responseTxt.Equals("ERROR"))
                 {
                     activityInd.IsVisible = false;
                     activityInd.IsRunning = false;
@@ -406,14 +406,14 @@ namespace DorvoTix
             activityInd.IsRunning = true;
             string verb = m_QueryHistory[systemQueryNum];
             string responseTxt = await m_HMLawService.GetApiResult(ApiServiceName.Search, verb);
-            if (responseTxt.ToString().Equals("ERRORNET"))
+            if (responseTxt.Equals("ERRORNET"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return;
             }
-            else if (responseTxt.ToString().Equals("ERROR"))
+            else if (responseTxt.Equals("ERROR"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;

@@ -116,9 +116,9 @@ namespace DorvoTix
             m_HMSysService = new MDSystemService(m_HMLawService);
             m_AppProperties = Application.Current.Properties;
 
-            DarkColor = (Color)AppConstants.TitleBarBackgroundColor;
+            DarkColor = AppConstants.TitleBarBackgroundColor;
             LightColor = Color.White;
-            OutlineColor = (Color)AppConstants.BorderOutlineColor;
+            OutlineColor = AppConstants.BorderOutlineColor;
             Title = AppConstants.AppDisplayName;
 
             SetLoginStatus();
@@ -275,14 +275,14 @@ namespace DorvoTix
 
             var rslt = await m_HMLawService.GetApiResult(ApiServiceName.Hitlist, verb);
 
-            if (rslt.ToString().Equals("ERRORNET"))
+            if (rslt.Equals("ERRORNET"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;                
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return false;
             }
-            if (rslt.ToString().Equals("ERROR"))
+            if (rslt.Equals("ERROR"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;                
@@ -546,8 +546,7 @@ namespace DorvoTix
         private async Task<bool> DoGotoTask(string titleDlg, string prompt)
         {
             int gotoPage = 0;
-            string gotoResult = "";
-            gotoResult = await this.DisplayPromptAsync(titleDlg, prompt,
+            string gotoResult = await this.DisplayPromptAsync(titleDlg, prompt,
                                             "OK", "Cancel", null, -1,
                                             Keyboard.Numeric, "");
 
