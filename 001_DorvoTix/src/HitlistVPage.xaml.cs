@@ -236,7 +236,7 @@ namespace DorvoTix
                     string pageNo = headnoteId[0];
                     int.TryParse(headnoteId[1].Trim(), out star);
                     Int64 docId = Convert.ToInt64(headnoteId[2]);
-                    Color bcolor = (Color)Xamarin.Essentials.ColorConverters.FromHex("#FFFFFF");
+                    Color bcolor = Xamarin.Essentials.ColorConverters.FromHex("#FFFFFF");
                     bool shareVisible = true;
                     bool favoriteVisible = false;
                     bool fullTextVisible = true;
@@ -246,10 +246,10 @@ namespace DorvoTix
                     // Line breaks become paragraph tags because the report line is shown in an
                     // HTML label.
                     string repIn = items[4].Replace("\r\n", "<p>");
-                    var citaiton = items[5].Trim();
+                    var citation = items[5].Trim();
                     string judge = items[6].Trim();
                     string lfLine = "© JalvaNo Doc Id # " + docId.ToString();
-                    bool citationVisible = !string.IsNullOrWhiteSpace(citaiton);
+                    bool citationVisible = !string.IsNullOrWhiteSpace(citation);
                     bool reportLineVisible = !string.IsNullOrWhiteSpace(repIn);
                     // This gives the item's position across all loaded pages. For example, the
                     // third record (x = 2) on page 3 is 3 + 2 * 10 = 23.
@@ -274,7 +274,7 @@ namespace DorvoTix
                         Judge = judge,
                         DOD = dod,
                         ReportedIn = repIn,
-                        Citation = citaiton,
+                        Citation = citation,
                         JalvaNoDocIdLine = lfLine,
                         CitationVisible = citationVisible,
                         ReportLineVisible = reportLineVisible,
@@ -428,9 +428,9 @@ namespace DorvoTix
 
             // Headnote text is HTML, so it is parsed and reduced to its plain inner text before
             // sharing.
-            HtmlDocument strHl2 = new HtmlAgilityPack.HtmlDocument();
-            strHl2.LoadHtml(textShare);
-            strHl = strHl2.DocumentNode.InnerText;
+            HtmlDocument htmlDoc = new HtmlAgilityPack.HtmlDocument();
+            htmlDoc.LoadHtml(textShare);
+            strHl = htmlDoc.DocumentNode.InnerText;
 
             textShare = AppConstants.AppDisplayName + "\r\n" + strHl + "\r\n" + docUrl;
 
@@ -538,14 +538,14 @@ namespace DorvoTix
             docEncVerb = m_HMSysService.MakeEncryptedVerb(m_CplQuery, pageNo, m_QueryType, 0, 0, SortType, "MEGADIG", 0, "F", "FAPI", "V");
 
             result = await m_HMSysService.ApiFetchHitlistPage(docEncVerb);
-            if (result.ToString().Equals("ERRORNET"))
+            if (result.Equals("ERRORNET"))
             {
                 IsFetching = false;
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return "";
             }
 
-            if (result.ToString().Equals("ERROR"))
+            if (result.Equals("ERROR"))
             {
                 IsFetching = false;
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
@@ -646,7 +646,7 @@ namespace DorvoTix
             activityInd.IsRunning = true;
             result = await m_HMSysService.ApiFetchPackageDetails();
 
-            if (result.ToString().Equals("ERRORNET"))
+            if (result.Equals("ERRORNET"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
@@ -654,7 +654,7 @@ namespace DorvoTix
                 return false;
             }
 
-            if (result.ToString().Equals("ERROR"))
+            if (result.Equals("ERROR"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
