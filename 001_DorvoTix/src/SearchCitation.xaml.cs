@@ -44,7 +44,7 @@ namespace DorvoTix
         public static readonly BindableProperty LightColorProperty =
             BindableProperty.Create("LightColor", typeof(Color), typeof(SearchCitation), default(Color));
 
-        private ObservableCollection<Magazine> m_HeadNotes = new ObservableCollection<Magazine>();
+        private ObservableCollection<Magazine> m_Magazines = new ObservableCollection<Magazine>();
         private string m_SelectedCourt = "";
         private string m_QueryHistoryStr = "";
         private ObservableCollection<QueryText> m_QueryHistory = new ObservableCollection<QueryText>();
@@ -278,12 +278,12 @@ namespace DorvoTix
             SetUIBusy(false);
             // The service reports failures as the literal strings "ERRORNET" and "ERROR" instead
             // of content, so these are checked before parsing.
-            if (m_HitContent.ToString().Equals("ERRORNET"))
+            if (m_HitContent.Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return;
             }
-            else if (m_HitContent.ToString().Equals("ERROR"))
+            else if (m_HitContent.Equals("ERROR"))
             {
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                 return;
@@ -302,16 +302,16 @@ namespace DorvoTix
             // Records end with "-END_OF_RECORD-" plus CRLF and fields are split on "-END_FIELD-".
             // Each record needs at least an id and a name; a record with fewer than two non-empty
             // fields throws on magArray[1]. A non-numeric id leaves MagazineId at 0.
-            string[] words = hitResult.Split(recDelim, StringSplitOptions.RemoveEmptyEntries);
-            m_HeadNotes.Clear();
-            for (int j = 0; j < words.Length; j++)
+            string[] records = hitResult.Split(recDelim, StringSplitOptions.RemoveEmptyEntries);
+            m_Magazines.Clear();
+            for (int j = 0; j < records.Length; j++)
             {
                 magId = 0;
                 magName = "";
-                string[] magArray = words[j].Split(fldDelim, StringSplitOptions.RemoveEmptyEntries);
+                string[] magArray = records[j].Split(fldDelim, StringSplitOptions.RemoveEmptyEntries);
                 int.TryParse(magArray[0].Trim(), out magId);
                 magName = magArray[1].Trim();
-                m_HeadNotes.Add(new Magazine() { MagazineId = magId, MagazineName = magName });
+                m_Magazines.Add(new Magazine() { MagazineId = magId, MagazineName = magName });
             }
         }
 
@@ -327,16 +327,16 @@ namespace DorvoTix
             string[] fldDelim = { "-END_FIELD-" };
             int magId = 0;
             string magName;
-            string[] words = magInitText.Split(recDelim, StringSplitOptions.RemoveEmptyEntries);
-            m_HeadNotes.Clear();
-            for (int j = 0; j < words.Length; j++)
+            string[] records = magInitText.Split(recDelim, StringSplitOptions.RemoveEmptyEntries);
+            m_Magazines.Clear();
+            for (int j = 0; j < records.Length; j++)
             {
                 magId = 0;
                 magName = "";
-                string[] magArray = words[j].Split(fldDelim, StringSplitOptions.RemoveEmptyEntries);
+                string[] magArray = records[j].Split(fldDelim, StringSplitOptions.RemoveEmptyEntries);
                 int.TryParse(magArray[0].Trim(), out magId);
                 magName = magArray[1].Trim();
-                m_HeadNotes.Add(new Magazine() { MagazineId = magId, MagazineName = magName });
+                m_Magazines.Add(new Magazine() { MagazineId = magId, MagazineName = magName });
             }
         }
 
@@ -355,7 +355,7 @@ namespace DorvoTix
                     if (string.IsNullOrWhiteSpace(e.NewTextValue))
                         magListView.IsVisible = false;
                     else
-                        magListView.ItemsSource = m_HeadNotes.Where(i => (i.MagazineName.ToLower().Contains(e.NewTextValue.ToLower())));
+                        magListView.ItemsSource = m_Magazines.Where(i => (i.MagazineName.ToLower().Contains(e.NewTextValue.ToLower())));
                 }
                 catch (Exception)
                 {
@@ -413,14 +413,14 @@ namespace DorvoTix
             // The first call returns the number of hits as text; a non-numeric reply parses to 0
             // and is reported as no results.
             string result = await m_HMLawService.GetApiResult(ApiServiceName.Search, verb);
-            if (result.ToString().Equals("ERRORNET"))
+            if (result.Equals("ERRORNET"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
                 await DisplayAlert("Legal Reports", "No Internet", "OK");
                 return;
             }
-            else if (result.ToString().Equals("ERROR"))
+            else if (result.Equals("ERROR"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
@@ -444,7 +444,7 @@ namespace DorvoTix
                 }
 
                 m_Matches = hitsFound;
-                m_HitContent = result as string;
+                m_HitContent = result;
                 // The hit-list page asks for later batches with the citation query and its type.
                 await Navigation.PushAsync(new HitlistPage(m_CplQuery, m_HitContent, m_Matches, m_HMLawService, LfQueryType.Citation), true);
             }
