@@ -303,14 +303,14 @@ namespace DorvoTix
             records = await m_HMSysService.ApiFetchPackageDetails();
             // The service reports failure through the sentinel strings "ERRORNET" and "ERROR"
             // rather than exceptions.
-            if (records.ToString().Equals("ERRORNET"))
+            if (records.Equals("ERRORNET"))
             {
                 this.activityInd.IsVisible = false;
                 this.activityInd.IsRunning = false;
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return false;
             }
-            if (records.ToString().Equals("ERROR"))
+            if (records.Equals("ERROR"))
             {
                 this.activityInd.IsVisible = false;
                 this.activityInd.IsRunning = false;
@@ -355,14 +355,14 @@ namespace DorvoTix
             this.activityInd.IsVisible = true;
             this.activityInd.IsRunning = true;
             records = await m_HMSysService.ApiFetchPackageDetails();
-            if (records.ToString().Equals("ERRORNET"))
+            if (records.Equals("ERRORNET"))
             {
                 this.activityInd.IsVisible = false;
                 this.activityInd.IsRunning = false;
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return false;
             }
-            if (records.ToString().Equals("ERROR"))
+            if (records.Equals("ERROR"))
             {
                 this.activityInd.IsVisible = false;
                 this.activityInd.IsRunning = false;
