@@ -340,22 +340,22 @@ namespace DorvoTix
 
             // Only the first SearchPage and the first SearchNominal found in the stack get the new
             // values. Any further instances of either type keep their old tribunal.
-            var spageslst = Navigation.NavigationStack.Where(p => (p as SearchPage) != null).ToList();
+            var searchPages = Navigation.NavigationStack.Where(p => (p as SearchPage) != null).ToList();
 
-            var nspageslst = Navigation.NavigationStack.Where(p => (p as SearchNominal) != null).ToList();
+            var nominalPages = Navigation.NavigationStack.Where(p => (p as SearchNominal) != null).ToList();
             // When no search screen is open, the choice is still saved above and later screens can
             // read it from Properties.
-            if (spageslst.Count > 0)
+            if (searchPages.Count > 0)
             {
-                SearchPage searchPage = (SearchPage)spageslst[0];
+                SearchPage searchPage = (SearchPage)searchPages[0];
                 searchPage.SelectedTribunal = m_SelectedTribunal;
                 searchPage.SelectedTribunalShortName = m_SelectedTribunalShortName;
             }
-            if (nspageslst.Count > 0)
+            if (nominalPages.Count > 0)
             {
-                SearchNominal searchPage = (SearchNominal)nspageslst[0];
-                searchPage.SelectedTribunal = m_SelectedTribunal;
-                searchPage.SelectedTribunalShortName = m_SelectedTribunalShortName;
+                SearchNominal nominalPage = (SearchNominal)nominalPages[0];
+                nominalPage.SelectedTribunal = m_SelectedTribunal;
+                nominalPage.SelectedTribunalShortName = m_SelectedTribunalShortName;
             }
 
             // RemovePage takes this page out of the stack without pushing or popping another one.
