@@ -73,16 +73,15 @@ namespace DorvoTix
                 // Any record missing "-END_FIELD-" splits into one field, and the read of index 1
                 // below throws IndexOutOfRangeException. Every record must carry both fields.
                 string[] strArrTribFields = strArrTribRecords[x].Split(strFieldSeparator, StringSplitOptions.RemoveEmptyEntries);
-                // Despite the variable names, field 1 is the short label and field 0 is the long
-                // uppercase name. For example, "DEBTS RECOVERY TRIBUNAL, PUNE-END_FIELD-DRT" gives
-                // strTribNM = "DRT" and strTribShortNM = "DEBTS RECOVERY TRIBUNAL, PUNE".
-                strTribNM = strArrTribFields[1].Trim();
-                strTribShortNM = strArrTribFields[0].Trim();
-                // The crossed names cancel out: GOShortName ends up with the short label and
-                // GOFullName with the long name, which the list shows and filters on. Short labels
-                // repeat across rows (many rows map to "DRT"), so only GOFullName tells rows
+                // Field 1 is the short label and field 0 is the long uppercase name. For example,
+                // "DEBTS RECOVERY TRIBUNAL, PUNE-END_FIELD-DRT" gives strTribShortNM = "DRT" and
+                // strTribNM = "DEBTS RECOVERY TRIBUNAL, PUNE".
+                strTribShortNM = strArrTribFields[1].Trim();
+                strTribNM = strArrTribFields[0].Trim();
+                // The list shows and filters on GOFullName, the long name. Short labels repeat
+                // across rows (many rows map to "DRT"), so only GOFullName tells rows
                 // apart.
-                m_TribNames.Add(new GeneralObj { GOShortName = strTribNM, GOFullName = strTribShortNM });
+                m_TribNames.Add(new GeneralObj { GOShortName = strTribShortNM, GOFullName = strTribNM });
             }
             // m_TribNames stays the unfiltered master list; filtering only swaps ItemsSource and
             // never changes this collection.
