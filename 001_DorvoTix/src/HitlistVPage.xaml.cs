@@ -638,7 +638,7 @@ namespace DorvoTix
             string result = "";
             string[] sep = { "-END_OF_RECORD-\r\n" };
             string[] sep2 = { "-END_FIELD-" };
-            long docId = 0;
+            long packId = 0;
             string pack = "";
             // The indicator is driven directly here rather than through SetUIBusy, so IsBusy is
             // left as the caller set it.
@@ -671,9 +671,9 @@ namespace DorvoTix
 
                 if (items.Length == 2)
                 {
-                    long.TryParse(items[0], out docId);
+                    long.TryParse(items[0], out packId);
                     pack = items[1];
-                    m_PackDetails.Add(new Models.Pack(docId, pack));
+                    m_PackDetails.Add(new Models.Pack(packId, pack));
                 }
                 else
                 {
