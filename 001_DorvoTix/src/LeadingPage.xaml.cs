@@ -66,19 +66,19 @@ namespace DorvoTix
                     // assuming 20 rows per page: 40 items gives 40/20 = 2, so page 3 is requested.
                     // A short final page (say 45 items) still gives 2, so page 3 would be fetched
                     // again.
-                    var a1 = HeadlinesItems.Count / 20;
-                    a1++;
-                    m_HitContent = await m_HMSysService.ApiFetchLeadingPage(a1);
+                    var pageNo = HeadlinesItems.Count / 20;
+                    pageNo++;
+                    m_HitContent = await m_HMSysService.ApiFetchLeadingPage(pageNo);
                     SetUIBusy(false);
                     IsFetching = false;
-                    if (m_HitContent.ToString().Equals("ERRORNET")) {
+                    if (m_HitContent.Equals("ERRORNET")) {
                         await DisplayAlert("Headlines", "No Internet", "OK");
                         // Returning null on failure leaves the list unchanged; these sentinel
                         // strings are checked before parsing so an error reply is never shown as a
                         // headline.
                         return null;
                     }
-                    if (m_HitContent.ToString().Equals("ERROR")) {
+                    if (m_HitContent.Equals("ERROR")) {
                         await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                         return null;
                     }
@@ -137,12 +137,12 @@ namespace DorvoTix
             m_HitContent = await m_HMSysService.ApiFetchLeadingPage(1);
             SetUIBusy(false);
             IsFetching = false;
-            if (m_HitContent.ToString().Equals("ERRORNET"))
+            if (m_HitContent.Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return;
             }
-            if (m_HitContent.ToString().Equals("ERROR"))
+            if (m_HitContent.Equals("ERROR"))
             {
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                 return;
@@ -174,22 +174,22 @@ namespace DorvoTix
             string[] sep = { "-END_OF_RECORD-\r\n" };
             string[] sep2 = { "-END_FIELD-" };
             string[] sep3 = { ":" };
-            int a1 = 0;
-            int a2 = 0;
+            int lfDocId = 0;
+            int starRating = 0;
             string[] arr = hitResult.Split(sep, StringSplitOptions.RemoveEmptyEntries);
             m_HeadNotes.Clear();
             for (var i = 0; i < arr.Length; i++)
             {
-                a1 = 0;
-                a2 = 0;
+                lfDocId = 0;
+                starRating = 0;
                 string[] arr2 = arr[i].Split(sep2, StringSplitOptions.RemoveEmptyEntries);
                 if (arr2.Length == 2)
                 {
                     string[] arr3 = arr2[0].Split(sep3, StringSplitOptions.RemoveEmptyEntries);
-                    Int32.TryParse(arr3.Length > 1 ? arr3[1].Trim() : "", out a1);
-                    Int32.TryParse(arr3.Length > 2 ? arr3[2].Trim() : "", out a2);
+                    Int32.TryParse(arr3.Length > 1 ? arr3[1].Trim() : "", out lfDocId);
+                    Int32.TryParse(arr3.Length > 2 ? arr3[2].Trim() : "", out starRating);
 
-                    m_HeadNotes.Add(new Headnote(arr3[0], arr2[1], a2, a1));
+                    m_HeadNotes.Add(new Headnote(arr3[0], arr2[1], starRating, lfDocId));
                 }
                 else
                 {
@@ -210,44 +210,44 @@ namespace DorvoTix
             string[] sep = { "-END_OF_RECORD-\r\n" };
             string[] sep2 = { "-END_FIELD-" };
             string[] sep3 = { ":" };
-            int a1 = 0;
+            int lfDocId = 0;
             string[] arr = hitResult.Split(sep, StringSplitOptions.RemoveEmptyEntries);
             m_HeadNotes.Clear();
             for (var i = 0; i < arr.Length; i++)
             {
-                a1 = 0;
+                lfDocId = 0;
                 string[] arr2 = arr[i].Split(sep2, StringSplitOptions.RemoveEmptyEntries);
                 if (arr2.Length >= 2)
                 {
                     // Convert.ToInt64 throws on a non-numeric first field, whereas the document id
                     // below falls back to 0 when it cannot be parsed.
-                    long lfDocId = Convert.ToInt64(arr2[0]);
-                    Int32.TryParse(arr2[1].Trim(), out a1);
-                    Color favoriteBackgroundColor = (Color)ColorConverters.FromHex ("#FFFFFF");
-                    bool m_ShareVisible = true;
-                    bool m_FavoriteVisible = false;
-                    bool m_FullTextVisible = true;
-                    bool m_ShowInList = true;
+                    long headlineId = Convert.ToInt64(arr2[0]);
+                    Int32.TryParse(arr2[1].Trim(), out lfDocId);
+                    Color backgroundColor = ColorConverters.FromHex ("#FFFFFF");
+                    bool shareVisible = true;
+                    bool favoriteVisible = false;
+                    bool fullTextVisible = true;
+                    bool showInList = true;
                     // Odd and even rows alternate shades, counted within the page, so a page
                     // starting on an odd count repeats the shade at the page boundary.
                     if (i % 2 != 0)
                     {
-                        favoriteBackgroundColor = (Color)ColorConverters.FromHex ("#DDE8F9");
+                        backgroundColor = ColorConverters.FromHex ("#DDE8F9");
                     }
                     else
                     {
-                        favoriteBackgroundColor = (Color)ColorConverters.FromHex ("#F3F7FD");
+                        backgroundColor = ColorConverters.FromHex ("#F3F7FD");
                     }
                     m_HeadNotes.Add(new Headnote
                     {
                         HeadnoteText = arr2.Length > 2 ? arr2[2] : "",
-                        HeadlineId = lfDocId,
-                        LFDocId = a1,
-                        BackgroundColor = favoriteBackgroundColor,
-                        ShareVisible = m_ShareVisible,
-                        FavoriteVisible = m_FavoriteVisible,
-                        FullTextVisible = m_FullTextVisible,
-                        ShowInList = m_ShowInList
+                        HeadlineId = headlineId,
+                        LFDocId = lfDocId,
+                        BackgroundColor = backgroundColor,
+                        ShareVisible = shareVisible,
+                        FavoriteVisible = favoriteVisible,
+                        FullTextVisible = fullTextVisible,
+                        ShowInList = showInList
                     });
                 }
                 else
@@ -264,14 +264,14 @@ namespace DorvoTix
         
         private void ImageButton_Clicked(object sender, EventArgs e)
         {
-            ImageButton b = (ImageButton)sender;
-            string headlineId = b.ClassId;
+            ImageButton imageButton = (ImageButton)sender;
+            string headlineId = imageButton.ClassId;
         }
         
         async void TapGestureRecognizerShare_Tapped(object sender, EventArgs e)
         {
-            Label i = (Label)sender;
-            string headlineId = (String)i.GetValue(Label.ClassIdProperty);
+            Label label = (Label)sender;
+            string headlineId = (String)label.GetValue(Label.ClassIdProperty);
             string docHeadnote = "";
             string lfDocId = "";
             string htmlText = "";
@@ -306,8 +306,8 @@ namespace DorvoTix
         }
         private void TapGestureRecognizerFullText_Tapped(object sender, EventArgs e)
         {
-            Label i = (Label)sender;
-            string lfDocId = (String)i.GetValue(Label.ClassIdProperty);
+            Label label = (Label)sender;
+            string lfDocId = (String)label.GetValue(Label.ClassIdProperty);
             Int64 lfId = 0;
             // An unparsable or missing id gives 0, and only positive ids open a document.
             Int64.TryParse(lfDocId, out lfId);
@@ -366,20 +366,20 @@ namespace DorvoTix
             var hit = "";
             string[] sep = { "-END_OF_RECORD-\r\n" };
             string[] sep2 = { "-END_FIELD-" };
-            Int64 a0 = 0;
-            string b0 = "";
+            Int64 packId = 0;
+            string packName = "";
 
             activityInd.IsVisible = true;
             activityInd.IsRunning = true;
             hit = await m_HMSysService.ApiFetchPackageDetails();
-            if (hit.ToString().Equals("ERRORNET"))
+            if (hit.Equals("ERRORNET"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return false;
             }
-            if (hit.ToString().Equals("ERROR"))
+            if (hit.Equals("ERROR"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
@@ -393,9 +393,9 @@ namespace DorvoTix
                 string[] arr = fileLine.Split(sep2, StringSplitOptions.RemoveEmptyEntries);
                 if (arr.Length >= 2)
                 {
-                    Int64.TryParse(arr[0], out a0);
-                    b0 = arr[1];
-                    m_PackDetails.Add(new Models.Pack(a0, b0));
+                    Int64.TryParse(arr[0], out packId);
+                    packName = arr[1];
+                    m_PackDetails.Add(new Models.Pack(packId, packName));
                 }
                 else
                 {
