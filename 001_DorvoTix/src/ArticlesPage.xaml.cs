@@ -73,10 +73,10 @@ namespace DorvoTix
                     // Page number is derived from rows already loaded, assuming 20 rows per page:
                     // 20 rows gives 20/20+1 = 2, 40 rows gives page 3. The banner row inserted at
                     // index 0 adds one to Count, so 21 rows still gives page 2.
-                    var currentPage = HeadlinesItems.Count / 20;
-                    ++currentPage;
+                    var pageNo = HeadlinesItems.Count / 20;
+                    ++pageNo;
 
-                    m_HitContent = await m_HMSysService.ApiFetchArticlesPage(currentPage);
+                    m_HitContent = await m_HMSysService.ApiFetchArticlesPage(pageNo);
                     
                     // Busy state is cleared before the error checks, so the spinner stops even
                     // when an alert follows.
@@ -86,14 +86,14 @@ namespace DorvoTix
 
                     // The service signals failures by returning one of these exact strings in
                     // place of content. A null result would throw here before either check runs.
-                    if (m_HitContent.ToString().Equals("ERRORNET"))
+                    if (m_HitContent.Equals("ERRORNET"))
                     {
 
                         await DisplayAlert("Headlines", "No Internet", "OK");
                         // Returning null adds no rows.
                         return null;
                     }
-                    else if (m_HitContent.ToString().Equals("ERROR"))
+                    else if (m_HitContent.Equals("ERROR"))
                     {
 
                         await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
@@ -153,13 +153,13 @@ namespace DorvoTix
 
             IsFetching = false;
 
-            if (m_HitContent.ToString().Equals("ERRORNET"))
+            if (m_HitContent.Equals("ERRORNET"))
             {
 
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return;
             }
-            else if (m_HitContent.ToString().Equals("ERROR"))
+            else if (m_HitContent.Equals("ERROR"))
             {
 
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
@@ -175,7 +175,7 @@ namespace DorvoTix
                 HeadnoteText = "Please visit JalvaNoBlog.example for more articles",
                 HeadlineId = 0,
                 LFDocId = 0,
-                BackgroundColor = (Color)ColorConverters.FromHex("#00ffbf"),
+                BackgroundColor = ColorConverters.FromHex("#00ffbf"),
                 ShareVisible = false,
                 FavoriteVisible = false,
                 FullTextVisible = true,
@@ -308,7 +308,7 @@ namespace DorvoTix
                         HeadnoteText = ls_HeadnoteText,
                         HeadlineId = ln_lfDocId,
                         LFDocId = ln_HeadnoteId,
-                        BackgroundColor = (Color)ColorConverters.FromHex(ls_Color),
+                        BackgroundColor = ColorConverters.FromHex(ls_Color),
                         ShareVisible = lb_ShareVisible,
                         FavoriteVisible = lb_FavoriteVisible,
                         FullTextVisible = lb_FullTextVisible,
@@ -335,19 +335,19 @@ namespace DorvoTix
         private void ImageButton_Clicked(object sender, EventArgs e)
         {
             ImageButton ib = (ImageButton)sender;
-            string ls_Url = ((Element)ib).ClassId; 
+            string ls_HeadlineId = ib.ClassId; 
         }
 
         private async void TapGestureRecognizerShare_Tapped(object sender, EventArgs e)
         {
             Label lbl = (Label)sender;
-            string ls_documentUrl = ((Element)lbl).ClassId;
+            string ls_HeadlineId = lbl.ClassId;
             string ls_BodyContent = "";
             string ls_DocUrl = "";
             // The Share label's ClassId carries HeadlineId as text, so the first row whose id
             // string matches supplies the text and URL. If nothing matches, an empty body is
             // shared.
-            foreach(Headnote headnote in HeadlinesItems.Where(h => h.HeadlineId.ToString() == ls_documentUrl))
+            foreach(Headnote headnote in HeadlinesItems.Where(h => h.HeadlineId.ToString() == ls_HeadlineId))
             {
                 ls_BodyContent = headnote.HeadnoteText;
                 ls_DocUrl = headnote.DocURL; 
@@ -356,10 +356,9 @@ namespace DorvoTix
 
             HtmlDocument hDoc = new HtmlDocument();
             hDoc.LoadHtml(ls_BodyContent);
-            string ls_NewText;
             // The headline is HTML for display, so the markup is stripped to plain text before
             // sharing.
-            ls_NewText = hDoc.DocumentNode.InnerText;
+            string ls_NewText = hDoc.DocumentNode.InnerText;
             ls_BodyContent = "JalvaNo Headlines \r\n" + ls_NewText + "\r\n" + ls_DocUrl;
 
             await ShareText(ls_BodyContent);
@@ -381,9 +380,9 @@ namespace DorvoTix
         private void TapGestureRecognizerFullText_Tapped(object sender, EventArgs e)
         {
             Label lbl = (Label)sender;
-            string ls_documenttype = ((Element)lbl).ClassId;
+            string ls_DocUrl = lbl.ClassId;
 
-            m_DocumentUrl = ls_documenttype;
+            m_DocumentUrl = ls_DocUrl;
 
             ApiShowDocument();
         }
