@@ -87,7 +87,7 @@ namespace DorvoTix
                         // The service reports failure with the sentinel strings "ERRORNET" and
                         // "ERROR" rather than an exception. Both are checked before parsing so
                         // that they are not split into records.
-                        if (m_HitContent.ToString().Equals("ERRORNET"))
+                        if (m_HitContent.Equals("ERRORNET"))
                         {
                             await DisplayAlert("Headlines", "No Internet", "OK");
                             // Returning null hands the behaviour an empty result for this attempt.
@@ -96,7 +96,7 @@ namespace DorvoTix
                             return null;
                         }
                         else
-                         if (m_HitContent.ToString().Equals("ERROR"))
+                         if (m_HitContent.Equals("ERROR"))
                         {
                             await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                             return null;
@@ -157,13 +157,13 @@ namespace DorvoTix
             m_HitContent = await m_HMSysService.ApiFetchBTSPage(1);
             SetUIBusy(false);
             IsFetching = false;
-            if (m_HitContent.ToString().Equals("ERRORNET"))
+            if (m_HitContent.Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return;
             }
             else
-              if (m_HitContent.ToString().Equals("ERROR"))
+              if (m_HitContent.Equals("ERROR"))
             {
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                 return;
@@ -269,8 +269,8 @@ namespace DorvoTix
                     // Colours alternate by position within the page, not across the whole list. A
                     // page with an odd record count therefore repeats a colour at the boundary.
                     if (j % 2 == 0)
-                        bgColor = (Color)ColorConverters.FromHex("#F3F7FD");
-                    else bgColor = (Color)ColorConverters.FromHex("#DDE8F9");
+                        bgColor = ColorConverters.FromHex("#F3F7FD");
+                    else bgColor = ColorConverters.FromHex("#DDE8F9");
 
                     m_HeadNotes.Add(new Headnote
                     {
@@ -363,9 +363,9 @@ namespace DorvoTix
             string verb = "(BS" + lfDocId.ToString() + "):Record";
             // The record verb is built from the document id, and the current m_PageNext value goes
             // into the encrypted request.
-            string str = this.m_HMSysService.MakeEncryptedVerb(verb, (long)this.m_PageNext, LfQueryType.Docid,
+            string encryptedVerb = this.m_HMSysService.MakeEncryptedVerb(verb, this.m_PageNext, LfQueryType.Docid,
                  0, 0, "R", "MEGADIG", 0, "F", "FAPI");
-            this.m_DocumentUrl = this.m_HMLawService.GetJudgmentUrl(str);
+            this.m_DocumentUrl = this.m_HMLawService.GetJudgmentUrl(encryptedVerb);
             this.ApiShowDocument();
         }
 
