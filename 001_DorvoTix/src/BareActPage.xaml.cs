@@ -68,19 +68,19 @@ namespace DorvoTix
                     // The next page number is inferred from how many rows are loaded, assuming 20
                     // rows per server page: 40 rows gives page 3. A page returning fewer than 20
                     // rows stops further loading rather than shifting this count.
-                    var i = HeadlinesItems.Count / 20;
-                    i++;
-                    m_HitContent = await m_HMSysService.ApiFetchBareActsPage(i);
+                    var pageNo = HeadlinesItems.Count / 20;
+                    pageNo++;
+                    m_HitContent = await m_HMSysService.ApiFetchBareActsPage(pageNo);
                     SetUIBusy(false);
                     IsFetching = false;
                     // The service signals failure through these sentinel strings instead of
                     // exceptions, so they must be checked before parsing; returning null hands the
                     // scroll collection nothing to add.
-                    if (m_HitContent.ToString().Equals("ERRORNET"))
+                    if (m_HitContent.Equals("ERRORNET"))
                     {
                         await DisplayAlert("Headlines", "No Internet", "OK"); return null;
                     }
-                    else if (m_HitContent.ToString().Equals("ERROR"))
+                    else if (m_HitContent.Equals("ERROR"))
                     {
                         await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK"); return null;
                     }
@@ -97,8 +97,7 @@ namespace DorvoTix
                     // Loading continues only while fewer than 200 rows are shown and the last
                     // fetch filled a whole page of 20; a short or empty page ends scrolling for
                     // good.
-                    var res = HeadlinesItems.Count < 200 && m_HeadNotes.Count == 20;
-                    return res;
+                    return HeadlinesItems.Count < 200 && m_HeadNotes.Count == 20;
                 }
 
             };
@@ -147,11 +146,11 @@ namespace DorvoTix
             m_HitContent = await m_HMSysService.ApiFetchBareActsPage(1);
             SetUIBusy(false);
             IsFetching = false;
-            if (m_HitContent.ToString().Equals("ERRORNET"))
+            if (m_HitContent.Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet", "OK"); return;
             }
-            else if (m_HitContent.ToString().Equals("ERROR"))
+            else if (m_HitContent.Equals("ERROR"))
             {
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK"); return;
             }
@@ -226,7 +225,7 @@ namespace DorvoTix
                     var hl_id = Convert.ToInt64(fields[0]);
                     var url_pdf = fields[1].Trim();
 
-                    Color lstItemBackColor = (Color)Xamarin.Essentials.ColorConverters.FromHex("#FFFFFF");
+                    Color lstItemBackColor = Xamarin.Essentials.ColorConverters.FromHex("#FFFFFF");
                     bool shareVisible = true;
                     bool favoriteVisible = false;
                     bool fullTextvisible = true;
@@ -236,11 +235,11 @@ namespace DorvoTix
                     // restarts at 0 on each page, so the pattern restarts per page too.
                     if (i % 2 != 0)
                     {
-                        lstItemBackColor = (Color)Xamarin.Essentials.ColorConverters.FromHex("#DDE8F9");
+                        lstItemBackColor = Xamarin.Essentials.ColorConverters.FromHex("#DDE8F9");
                     }
                     else
                     {
-                        lstItemBackColor = (Color)Xamarin.Essentials.ColorConverters.FromHex("#F3F7FD");
+                        lstItemBackColor = Xamarin.Essentials.ColorConverters.FromHex("#F3F7FD");
                     }
 
                     m_HeadNotes.Add(new Headnote
