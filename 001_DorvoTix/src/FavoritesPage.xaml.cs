@@ -83,18 +83,18 @@ namespace DorvoTix
                     // Works out the next page from how many rows are already held, assuming 20
                     // rows per page: with 40 rows loaded, 40 / 20 = 2, plus one asks for page 3. A
                     // short last page (for example 45 rows) still rounds down and asks for page 3.
-                    int l_HsCount = HeadlinesItems.Count / 20;
-                    l_HsCount++;
+                    int pageNo = HeadlinesItems.Count / 20;
+                    pageNo++;
 
-                    m_HitContent = await m_HMSysService.ApiFetchFavoritesPage(l_HsCount, m_AuthToken, AppConstants.AppSoulPushCourtName);
+                    m_HitContent = await m_HMSysService.ApiFetchFavoritesPage(pageNo, m_AuthToken, AppConstants.AppSoulPushCourtName);
 
                     SetUIBusy(false);
                     IsFetching = false;
 
                     // Returning null here hands the infinite-scroll collection no new items for
                     // this request.
-                    if (m_HitContent.ToString().Equals("ERRORNET") == true) { await DisplayAlert("Headlines", "No Internet", "OK"); return null; }
-                    if (m_HitContent.ToString().Equals("ERROR") == true) { await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK"); return null; }
+                    if (m_HitContent.Equals("ERRORNET") == true) { await DisplayAlert("Headlines", "No Internet", "OK"); return null; }
+                    if (m_HitContent.Equals("ERROR") == true) { await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK"); return null; }
 
                     ObservableCollection<Headnote> l_HeadNotes = await FillPageBucketsInfinite(m_HitContent);
 
@@ -167,8 +167,8 @@ namespace DorvoTix
 
             // The service reports failure with the sentinel strings "ERRORNET" (no connection) and
             // "ERROR" (server side) instead of page content.
-            if (m_HitContent.ToString().Equals("ERRORNET") == true) { await DisplayAlert("Headlines", "No Internet", "OK"); return; }
-            if (m_HitContent.ToString().Equals("ERROR") == true) { await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK"); return; }
+            if (m_HitContent.Equals("ERRORNET") == true) { await DisplayAlert("Headlines", "No Internet", "OK"); return; }
+            if (m_HitContent.Equals("ERROR") == true) { await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK"); return; }
 
             ObservableCollection<Headnote> l_HeadNotes = await FillPageBucketsInfinite(m_HitContent);
 
@@ -271,7 +271,7 @@ namespace DorvoTix
                     l_FavoriteId = Convert.ToInt32(l_Fields[4]);
                     string l_PublishDate = l_Fields[5].Trim();
 
-                    Color l_BackColor = (Color)ColorConverters.FromHex("#FFFFFF");
+                    Color l_BackColor = ColorConverters.FromHex("#FFFFFF");
 
                     bool l_ShareVisible = true;
                     bool l_FavoriteVisible = true;
@@ -280,8 +280,8 @@ namespace DorvoTix
 
                     // Rows alternate between two shades by their index within this page. The count
                     // restarts at zero for every page fetched.
-                    if (i % 2 != 0) l_BackColor = (Color)ColorConverters.FromHex("#DDE8F9");
-                    else l_BackColor = (Color)ColorConverters.FromHex("#F3F7FD");
+                    if (i % 2 != 0) l_BackColor = ColorConverters.FromHex("#DDE8F9");
+                    else l_BackColor = ColorConverters.FromHex("#F3F7FD");
 
 
                     m_HeadNotes.Add(
@@ -516,14 +516,14 @@ namespace DorvoTix
 
             l_HitContent = await m_HMSysService.ApiFetchPackageDetails();
 
-            if (l_HitContent.ToString().Equals("ERRORNET") == true)
+            if (l_HitContent.Equals("ERRORNET") == true)
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
                 await DisplayAlert("Headlines", "No Internet", "OK"); return false;
             }
 
-            if (l_HitContent.ToString().Equals("ERROR") == true)
+            if (l_HitContent.Equals("ERROR") == true)
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
