@@ -89,14 +89,14 @@ namespace DorvoTix
                     SetUIBusy(false);
                     IsFetching = false;
 
-                    if (m_HitContent.ToString().Equals("ERRORNET"))
+                    if (m_HitContent.Equals("ERRORNET"))
                     {
                         await DisplayAlert("Headlines", "No Internet", "OK");
                         // Returning null on a network or server error adds nothing to the list;
                         // IsFetching was already reset above so the footer hides.
                         return null;
                     }
-                    if (m_HitContent.ToString().Equals("ERROR"))
+                    if (m_HitContent.Equals("ERROR"))
                     {
                         await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                         return null;
@@ -155,12 +155,12 @@ namespace DorvoTix
             SetUIBusy(false);
             IsFetching = false;
 
-            if (m_HitContent.ToString().Equals("ERRORNET"))
+            if (m_HitContent.Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return;
             }
-            if (m_HitContent.ToString().Equals("ERROR"))
+            if (m_HitContent.Equals("ERROR"))
             {
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                 return;
@@ -276,11 +276,11 @@ namespace DorvoTix
                     // pattern restarts on each page.
                     if (h_idx % 2 != 0)
                     {
-                        bgColor = (Color)ColorConverters.FromHex("#DDE8F9");
+                        bgColor = ColorConverters.FromHex("#DDE8F9");
                     }
                     else
                     {
-                        bgColor = (Color)ColorConverters.FromHex("#F3F7FD");
+                        bgColor = ColorConverters.FromHex("#F3F7FD");
                     }
                     m_HeadNotes.Add(new Headnote { HeadnoteText = hit_header[2], HeadlineId = headline_id, LFDocId = lf_doc_id, BackgroundColor = bgColor,
                         ShareVisible =shareVisible, FavoriteVisible=favoriteVisible, FullTextVisible=fullTxtVisible, ShowInList =showList, Frequency = freqNo});
@@ -437,7 +437,7 @@ namespace DorvoTix
 
             locationPackageDetails = await m_HMSysService.ApiFetchPackageDetails();
 
-            if (locationPackageDetails.ToString().Equals("ERRORNET"))
+            if (locationPackageDetails.Equals("ERRORNET"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
@@ -445,7 +445,7 @@ namespace DorvoTix
                 return false;
 
             }
-            if (locationPackageDetails.ToString().Equals("ERROR"))
+            if (locationPackageDetails.Equals("ERROR"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
