@@ -144,7 +144,7 @@ namespace DorvoTix
                     // The service reports failures as the literal strings "ERRORNET" and "ERROR"
                     // in place of content, so these checks must run before the text is parsed as
                     // records.
-                    if (m_HitContent.ToString().Equals("ERRORNET"))
+                    if (m_HitContent.Equals("ERRORNET"))
 
                     {
 
@@ -156,7 +156,7 @@ namespace DorvoTix
 
                     }
 
-                    else if (m_HitContent.ToString().Equals("ERROR"))
+                    else if (m_HitContent.Equals("ERROR"))
 
                     {
 
@@ -249,7 +249,7 @@ namespace DorvoTix
 
             IsFetching = false;
 
-            if (m_HitContent.ToString().Equals("ERRORNET"))
+            if (m_HitContent.Equals("ERRORNET"))
 
             {
 
@@ -257,7 +257,7 @@ namespace DorvoTix
 
             }
 
-            else if (m_HitContent.ToString().Equals("ERROR"))
+            else if (m_HitContent.Equals("ERROR"))
 
             {
 
@@ -422,7 +422,7 @@ namespace DorvoTix
 
                     String decidedByText = "Decided : " + fields[4].Trim();
 
-                    Color rowColor = (Color)ColorConverters.FromHex("#FFFFFF");
+                    Color rowColor = ColorConverters.FromHex("#FFFFFF");
 
                     bool showShareImg = true;
 
@@ -436,11 +436,11 @@ namespace DorvoTix
                     // page, so each page begins on the same colour.
                     if (headCount % 2 != 0)
 
-                        rowColor = (Color)ColorConverters.FromHex("#DDE8F9");
+                        rowColor = ColorConverters.FromHex("#DDE8F9");
 
                     else
 
-                        rowColor = (Color)ColorConverters.FromHex("#F3F7FD");
+                        rowColor = ColorConverters.FromHex("#F3F7FD");
 
                     m_HeadNotes.Add(
 
@@ -514,7 +514,7 @@ namespace DorvoTix
 
             string lfDocId = "";
 
-            string htlText;
+            string htmlText;
 
             // Only the first headline with a matching id is shared. If none matches, an empty
             // headline and empty document id are sent.
@@ -536,9 +536,9 @@ namespace DorvoTix
 
             doc.LoadHtml(txtToShare);
 
-            htlText = doc.DocumentNode.InnerText;
+            htmlText = doc.DocumentNode.InnerText;
 
-            txtToShare = AppConstants.AppDisplayName + " \r\n" + htlText + "\r\nLaw Finder Doc Id # " + lfDocId;
+            txtToShare = AppConstants.AppDisplayName + " \r\n" + htmlText + "\r\nLaw Finder Doc Id # " + lfDocId;
 
             await ShareText(txtToShare);
 
@@ -709,7 +709,7 @@ namespace DorvoTix
 
             hitResult = await m_HMSysService.ApiFetchPackageDetails();
 
-            if (hitResult.ToString().Equals("ERRORNET"))
+            if (hitResult.Equals("ERRORNET"))
 
             {
 
@@ -723,7 +723,7 @@ namespace DorvoTix
 
             }
 
-            else if (hitResult.ToString().Equals("ERROR"))
+            else if (hitResult.Equals("ERROR"))
 
             {
 
