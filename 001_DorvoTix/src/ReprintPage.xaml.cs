@@ -58,7 +58,7 @@ namespace DorvoTix
             InitializeComponent();
 
             m_HMLawService = (JalvaNoService)jalvaNo;
-            m_HMSysService = new MDSystemService((object)m_HMLawService);
+            m_HMSysService = new MDSystemService(m_HMLawService);
             m_AppProperties = Xamarin.Forms.Application.Current.Properties;
 
             HeadlinesItems = new InfiniteScrollCollection<Headnote>
@@ -80,14 +80,14 @@ namespace DorvoTix
                     SetUIBusy(false);
                     IsFetching = false;
 
-                    if (m_HitContent.ToString().Equals("ERRORNET"))
+                    if (m_HitContent.Equals("ERRORNET"))
                     {
                         await DisplayAlert("Headlines", "No Internet", "OK");
                         // Returning null hands the scroll collection no items for this attempt.
                         return null;
                     }
 
-                    if (m_HitContent.ToString().Equals("ERROR"))
+                    if (m_HitContent.Equals("ERROR"))
                     {
                         await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                         return null;
@@ -148,13 +148,13 @@ namespace DorvoTix
             SetUIBusy(false);
             IsFetching = false;
 
-            if (m_HitContent.ToString().Equals("ERRORNET"))
+            if (m_HitContent.Equals("ERRORNET"))
             {
                 await DisplayAlert("Headlines", "No Internet", "OK");
                 return;
             }
 
-            if (m_HitContent.ToString().Equals("ERROR"))
+            if (m_HitContent.Equals("ERROR"))
             {
                 await DisplayAlert("Headlines", "Server is busy. Please try again.", "OK");
                 return;
@@ -255,11 +255,11 @@ namespace DorvoTix
                     // pattern restarts with each fetched page.
                     if (i % 2 != 0)
                     {
-                        bColor = (Color)ColorConverters.FromHex("#DDE8F9");
+                        bColor = ColorConverters.FromHex("#DDE8F9");
                     }
                     else
                     {
-                        bColor = (Color)ColorConverters.FromHex("#F3F7FD");
+                        bColor = ColorConverters.FromHex("#F3F7FD");
                     }
 
                     m_HeadNotes.Add(new Headnote
@@ -313,9 +313,9 @@ namespace DorvoTix
             HtmlDocument htmlDoc = new HtmlDocument();
             htmlDoc.LoadHtml(text);
 
-            string str = htmlDoc.DocumentNode.InnerText;
+            string plainText = htmlDoc.DocumentNode.InnerText;
 
-            text = AppConstants.AppDisplayName + "\r\n" + str + "\r\n" + docUrl;
+            text = AppConstants.AppDisplayName + "\r\n" + plainText + "\r\n" + docUrl;
 
             await ShareText(text);
         }
@@ -331,7 +331,7 @@ namespace DorvoTix
 
         private void lstHeadlines_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            var file = (Headnote)e.Item;
+            var item = (Headnote)e.Item;
         }
 
         private void TapGestureRecognizerFullText_Tapped(object sender, EventArgs e)
@@ -419,7 +419,7 @@ namespace DorvoTix
 
             listPacks = await m_HMSysService.ApiFetchPackageDetails();
 
-            if (listPacks.ToString().Equals("ERRORNET"))
+            if (listPacks.Equals("ERRORNET"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
@@ -427,7 +427,7 @@ namespace DorvoTix
                 return false;
             }
 
-            if (listPacks.ToString().Equals("ERROR"))
+            if (listPacks.Equals("ERROR"))
             {
                 activityInd.IsVisible = false;
                 activityInd.IsRunning = false;
