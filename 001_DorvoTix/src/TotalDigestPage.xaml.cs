@@ -78,10 +78,10 @@ namespace DorvoTix
                     // Pages are requested in blocks of 20, so the next page number is the loaded
                     // count divided by 20, plus one. Example: 40 items loaded gives 40 / 20 = 2,
                     // so page 3 is fetched.
-                    int idxRemainder = loadedCount / 20;
-                    idxRemainder++;
+                    int pageNo = loadedCount / 20;
+                    pageNo++;
 
-                    m_HitContent = await m_HMSysService.ApiFetchTrendingPage ( idxRemainder );
+                    m_HitContent = await m_HMSysService.ApiFetchTrendingPage ( pageNo );
                      
                     // The busy state is cleared before the result is checked, so the indicator
                     // stops on both the error paths and the success path.
@@ -91,13 +91,13 @@ namespace DorvoTix
                     // The service reports failure as the literal strings "ERRORNET" and "ERROR".
                     // Returning null leaves the collection unchanged after the user has been
                     // alerted.
-                    if ( m_HitContent.ToString ( ) .Equals ( "ERRORNET" ) )
+                    if ( m_HitContent.Equals ( "ERRORNET" ) )
                     {
                         await DisplayAlert ( "Headlines", "No Internet", "OK" );
                         return null;
                     }
 
-                    if ( m_HitContent.ToString ( ) .Equals ( "ERROR" ) )
+                    if ( m_HitContent.Equals ( "ERROR" ) )
                     {
                         await DisplayAlert ( "Headlines", "Server is busy. Please try again.", "OK" );
                         return null;
@@ -157,13 +157,13 @@ namespace DorvoTix
             SetUIBusy ( false );
             this.IsFetching = false;
 
-            if ( m_HitContent.ToString ( ) .Equals ( "ERRORNET" ) )
+            if ( m_HitContent.Equals ( "ERRORNET" ) )
             {
                 await DisplayAlert ( "Headlines" , "No Internet" , "OK" );
                 return;
             }
 
-            if ( m_HitContent.ToString ( ) .Equals ( "ERROR" ) )
+            if ( m_HitContent.Equals ( "ERROR" ) )
             {
                 await DisplayAlert ( "Headlines" , "Server is busy. Please try again." , "OK" );
                 return;
@@ -196,8 +196,8 @@ namespace DorvoTix
             string[] sepRec = new string[] { "-END_OF_RECORD-\r\n" };
             string[] sepFld = new string[] { "-END_FIELD-" };
             string[] sepContent = new string[] { ":" };
-            int matchTouch;
-            int matchedTouch;
+            int lfDocId;
+            int starRating;
 
             // Records are split on the terminator followed by CRLF, and empty entries are dropped.
             // A trailing terminator therefore does not produce an empty record.
@@ -207,24 +207,24 @@ namespace DorvoTix
 
             for ( int i = 0 ; i < records.Length ; i++ )
             {
-                matchTouch = 0;
-                matchedTouch = 0;
+                lfDocId = 0;
+                starRating = 0;
 
-                var wordsInChapters = records [ i ].Split ( sepFld , StringSplitOptions.RemoveEmptyEntries );
+                var fields = records [ i ].Split ( sepFld , StringSplitOptions.RemoveEmptyEntries );
 
                 // A two-field record's first field is split on ':' into three parts. Counts that
                 // are missing or do not parse are left at 0.
-                if ( wordsInChapters.Length == 2 )
+                if ( fields.Length == 2 )
                 {
-                    var wordsInLegend = wordsInChapters [ 0 ].Split ( sepContent , StringSplitOptions.RemoveEmptyEntries );
-                    int.TryParse ( wordsInLegend.Length > 1 ? wordsInLegend [ 1 ].Trim ( ) : "" , out matchTouch );
-                    int.TryParse ( wordsInLegend.Length > 2 ? wordsInLegend [ 2 ].Trim ( ) : "" , out matchedTouch );
+                    var headerParts = fields [ 0 ].Split ( sepContent , StringSplitOptions.RemoveEmptyEntries );
+                    int.TryParse ( headerParts.Length > 1 ? headerParts [ 1 ].Trim ( ) : "" , out lfDocId );
+                    int.TryParse ( headerParts.Length > 2 ? headerParts [ 2 ].Trim ( ) : "" , out starRating );
 
-                    m_HeadNotes.Add ( new Headnote ( wordsInLegend [ 0 ] , wordsInChapters [ 1 ] , matchedTouch , matchTouch ) );
+                    m_HeadNotes.Add ( new Headnote ( headerParts [ 0 ] , fields [ 1 ] , starRating , lfDocId ) );
                 }
                 else
                 {
-                    m_HeadNotes.Add ( new Headnote ( "0" , wordsInChapters [ 0 ] , 0 , 0 ) );
+                    m_HeadNotes.Add ( new Headnote ( "0" , fields [ 0 ] , 0 , 0 ) );
                     m_matches = 1;
                 }
             }
@@ -247,24 +247,22 @@ namespace DorvoTix
 
             for ( int i = 0 ; i < records.Length ; i++ )
             {
-                var wordsInChapters = records [ i ].Split ( sepFld , StringSplitOptions.RemoveEmptyEntries );
+                var fields = records [ i ].Split ( sepFld , StringSplitOptions.RemoveEmptyEntries );
 
                 // Records with five or more fields are read as headline id, document id, text, one
                 // field that is not read, and publish date. Non-numeric ids make Convert.ToInt64
                 // throw.
-                if ( wordsInChapters.Length >= 5  )
+                if ( fields.Length >= 5  )
                 {
-                    string hlId = wordsInChapters [ 0 ];
-                    string docId = wordsInChapters [ 1 ];
-                    long intHlId = 0;
-                    long intDocId = 0;
+                    string hlId = fields [ 0 ];
+                    string docId = fields [ 1 ];
 
-                    intHlId = Convert.ToInt64(hlId);
-                    intDocId = Convert.ToInt64 ( docId );
+                    long intHlId = Convert.ToInt64(hlId);
+                    long intDocId = Convert.ToInt64 ( docId );
 
-                    Color rowColor = (Color) ColorConverters.FromHex("#FFFFFF");
+                    Color rowColor = ColorConverters.FromHex("#FFFFFF");
 
-                    string headNotePublishDate = wordsInChapters [ 4 ].Trim ( );
+                    string headNotePublishDate = fields [ 4 ].Trim ( );
 
                     bool shareVisible = true;
                     bool favoriteVisible = false;
@@ -274,16 +272,16 @@ namespace DorvoTix
                     // odd number results
                     if ( i % 2 != 0 )
                     {
-                        rowColor = (Color)ColorConverters.FromHex("#DDE8F9");
+                        rowColor = ColorConverters.FromHex("#DDE8F9");
                     }
                     else
                     {
-                        rowColor = (Color)ColorConverters.FromHex("#F3F7FD");
+                        rowColor = ColorConverters.FromHex("#F3F7FD");
                     }
 
                     m_HeadNotes.Add ( new Headnote
                     {
-                        HeadnoteText = wordsInChapters [ 2 ] ,      // mobile text
+                        HeadnoteText = fields [ 2 ] ,      // mobile text
                         HeadlineId = intHlId ,
                         LFDocId = intDocId ,
                         BackgroundColor = rowColor ,
@@ -299,7 +297,7 @@ namespace DorvoTix
                 {
                     // Records with fewer than five fields are kept as a single placeholder note
                     // with id "0".
-                    m_HeadNotes.Add ( new Headnote ( "0" , wordsInChapters [ 0 ] , 0 , 0 ) );
+                    m_HeadNotes.Add ( new Headnote ( "0" , fields [ 0 ] , 0 , 0 ) );
                     m_matches = 1;
                 }
             }
@@ -310,8 +308,8 @@ namespace DorvoTix
        
         void ImageButton_Clicked ( object sender , EventArgs e )
         {
-            ImageButton imgCourt = (ImageButton)sender;
-            string id = imgCourt.ClassId;
+            ImageButton imageButton = (ImageButton)sender;
+            string id = imageButton.ClassId;
         }
 
         async void TapGestureRecognizerShare_Tapped ( object sender , EventArgs e )
@@ -465,7 +463,7 @@ namespace DorvoTix
 
             apiResponse = await m_HMSysService.ApiFetchPackageDetails ( );
 
-            if ( apiResponse.ToString ( ) .Equals ( "ERRORNET" ) )
+            if ( apiResponse.Equals ( "ERRORNET" ) )
             {
                 // task solved. stop progress bar
                 activityInd.IsVisible = false;
@@ -476,7 +474,7 @@ namespace DorvoTix
 
             }
 
-            if ( apiResponse.ToString ( ) .Equals ( "ERROR" ) )
+            if ( apiResponse.Equals ( "ERROR" ) )
             {
                 // task solved. stop progress bar
                 activityInd.IsVisible = false;
