@@ -246,9 +246,9 @@ namespace DorvoTix
             string[] LC_STR_END_FIELD = { "-END_FIELD-" };
             string[] LC_STR_DELIMITER = { ":" };
             string[] lc_Str_Buffer;
-            Int64 ln_HeadnoteId = 0;
-            string ls_HeadnoteText;
             Int64 ln_lfDocId = 0;
+            string ls_HeadnoteText;
+            Int64 ln_HeadnoteId = 0;
             string[] ls_Content;
 
             ls_Content = hitResult.Split(LC_STR_END_OF_RECORD, StringSplitOptions.RemoveEmptyEntries);
@@ -266,17 +266,17 @@ namespace DorvoTix
 
             for (int i = 0; i < ls_Content.Length; i++)
             {
-                ln_lfDocId = 0;
                 ln_HeadnoteId = 0;
+                ln_lfDocId = 0;
 
                 lc_Str_Buffer = ls_Content[i].Split(LC_STR_END_FIELD, StringSplitOptions.RemoveEmptyEntries);
-                // A record with at least six fields is read as six positional fields: doc id,
-                // headline id, text, URL, colour, publish date. A non-numeric id throws from
+                // A record with at least six fields is read as six positional fields: headline id,
+                // doc id, text, URL, colour, publish date. A non-numeric id throws from
                 // Convert.ToInt64.
                 if (lc_Str_Buffer.Length >= 6)
                 {
-                    ln_lfDocId = Convert.ToInt64(lc_Str_Buffer[0]);
-                    ln_HeadnoteId = Convert.ToInt64(lc_Str_Buffer[1]);
+                    ln_HeadnoteId = Convert.ToInt64(lc_Str_Buffer[0]);
+                    ln_lfDocId = Convert.ToInt64(lc_Str_Buffer[1]);
                     ls_HeadnoteText = lc_Str_Buffer[2].Trim();
                     ls_DocUrl = lc_Str_Buffer[3].Trim();
                     ls_Color = lc_Str_Buffer[4].Trim();
@@ -306,8 +306,8 @@ namespace DorvoTix
                     m_HeadNotes.Add(new Headnote()
                     {
                         HeadnoteText = ls_HeadnoteText,
-                        HeadlineId = ln_lfDocId,
-                        LFDocId = ln_HeadnoteId,
+                        HeadlineId = ln_HeadnoteId,
+                        LFDocId = ln_lfDocId,
                         BackgroundColor = ColorConverters.FromHex(ls_Color),
                         ShareVisible = lb_ShareVisible,
                         FavoriteVisible = lb_FavoriteVisible,
