@@ -326,8 +326,8 @@ namespace DorvoTix
         private async void DisplayFullText(Int64 lfDocId)
         {
             var token = "";
-            var g1 = "(BS" + lfDocId + "):Record";
-            var verb = m_HMSysService.MakeEncryptedVerb(g1, m_PageNext, LfQueryType.Docid, 0, 0, "R", AppConstants.InternalDatabaseName, 0, "F", "HMKAPIHD");
+            var query = "(BS" + lfDocId + "):Record";
+            var verb = m_HMSysService.MakeEncryptedVerb(query, m_PageNext, LfQueryType.Docid, 0, 0, "R", AppConstants.InternalDatabaseName, 0, "F", "HMKAPIHD");
             m_DocumentUrl = m_HMLawService.GetJudgmentUrl(verb);
             SetUIBusy(true);
             var appMode = await m_HMSysService.ApiGetAppMode();

@@ -108,13 +108,13 @@ namespace DorvoTix
             if (chkCivil.IsToggled && chkCriminal.IsToggled && chkService.IsToggled && chkRent.IsToggled)
             {
                 chkAll.IsToggled = true;
-                return tagStr = AppConstants.TAG_GENERAL; 
+                return AppConstants.TAG_GENERAL; 
             }
 
             if (!chkCivil.IsToggled && !chkCriminal.IsToggled && !chkService.IsToggled && !chkRent.IsToggled)
             {
                 chkAll.IsToggled = true;
-                return tagStr = AppConstants.TAG_GENERAL;
+                return AppConstants.TAG_GENERAL;
             }
             else 
             {                

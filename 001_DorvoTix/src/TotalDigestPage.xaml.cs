@@ -380,8 +380,8 @@ namespace DorvoTix
             // all receive the same URL.
             string docInfo = "(BS" + lfDocId.ToString ( ) + "):Record";
 
-            string encyptedVerb = m_HMSysService.MakeEncryptedVerb ( docInfo , m_pageNext , LfQueryType.Docid , 0 , 0 , "R" , "MEGADIG" , 0 , "F" , "FAPI" );
-            m_DocumentUrl = m_HMLawService.GetJudgmentUrl ( encyptedVerb );
+            string encryptedVerb = m_HMSysService.MakeEncryptedVerb ( docInfo , m_pageNext , LfQueryType.Docid , 0 , 0 , "R" , "MEGADIG" , 0 , "F" , "FAPI" );
+            m_DocumentUrl = m_HMLawService.GetJudgmentUrl ( encryptedVerb );
 
             SetUIBusy ( true );
 
